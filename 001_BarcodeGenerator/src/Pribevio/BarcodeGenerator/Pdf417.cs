@@ -1,0 +1,135 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Security;
+using System.Runtime.InteropServices;
+
+namespace Pribevio.BarcodeGenerator {
+    public class CiBcEncPdf {
+        public EBcCompression compression;
+        public int cols;
+        public int rows;
+        public int eccLevel;
+        public sbyte truncated;
+    }
+    public partial class Pdf417 : BarcodesBase {
+        
+        private  CiBcEncPdf m_bcEnc;
+        private  EPdfSizeMode m_sizeMode;
+        int m_symbols ;
+
+        public Pdf417()  {
+            m_bcEnc = null;
+            m_bcEnc=new CiBcEncPdf();
+            m_sizeMode=EPdfSizeMode.FixedRowsAndCols;
+            m_info = "";
+            return;
+        }
+        
+        public EPdfSizeMode sizeMode { 
+            get { return m_sizeMode;}
+            set { m_sizeMode = value;}
+        }
+        
+        public EBcCompression compression { 
+            get { return m_bcEnc.compression;}
+            set { m_bcEnc.compression = value; }
+        }
+
+        public int cols { 
+            get { return m_bcEnc.cols;}
+            set { m_bcEnc.cols = value; }
+        }
+        
+        public int rows { 
+            get { return m_bcEnc.rows;}
+            set { m_bcEnc.rows = value; }
+        }
+        
+        public int eccLevel { 
+            get { return m_bcEnc.eccLevel;}
+            set { m_bcEnc.eccLevel = value; }
+        }
+
+        public bool truncated { 
+            // A stored byte of 0 reads as false and any other value as true.
+            get { return (m_bcEnc.truncated!=0) ? true : false; }
+            set { int tmp = ((value!=false) ? 1 : 0); m_bcEnc.truncated=(sbyte)tmp;}
+        }
+        
+        /// <summary>
+        /// Resets the Pdf417-specific options to fixed defaults before ConfigureToProcess applies
+        /// data. Each Verify call checks the default against its range before it is stored.
+        /// </summary>
+        public override int ConfigureQuick(string data, [MarshalAs(UnmanagedType.U1)] bool ToBeFaxed)  {
+            VerifyDouble(20, "moduleWidth", 2, 100);
+            m_moduleWidth = 20;
+            VerifyDouble(20, "moduleHeight", 2, 1000);
+            m_moduleHeight = 20;
+            VerifyDouble(0, "quietZoneWidth", 0, 200);
+            m_quietZoneWidth = 0;
+
+            VerifyInt(0, "printerType", 0, 10000);
+            m_printerType = EPrinterType.Unknown;
+            VerifyInt(200, "printDpi", 1, 3200);
+            m_printDpi = 200;
+            // A fax target selects scanner type 3; otherwise 0.
+            scannerType = (EScannerType)(ToBeFaxed ? 3 : 0);
+            m_bcEnc.truncated=0;
+            m_bcEnc.compression=0;
+            VerifyInt(0, "printPrecomp", -3, 3);
+            m_printPrecomp = (CBcEnums.EBcPrintPrecomp) 0;
+            
+            // -99999 is passed for both sizes, as ConfigureToProcess expects from quick
+            // configuration.
+            return ConfigureToProcess(data, -99999, -99999);
+        }
+
+        int GetMaximumCapacity(string data)  {
+            int diff;
+            int rnum;
+            int i, minimum, maximum;
+            string text = data;
+            int num = data.Length;
+            // The fixed seed makes the padding, and so the result, repeatable for the same input.
+            Random random = new Random(1);
+            // Pads the text with characters drawn from the input itself until it is longer than
+            // 2711, so every prefix tried in the search is available. Loops forever, or throws
+            // from Next, when data is empty.
+            for (diff = 2711 - num; 0 <= diff; --diff) {
+                rnum = random.Next(0, num);
+                text = text + data.Substring(rnum, 1);
+            }
+            minimum = num;
+            maximum = 2711;
+            // Binary search for the longest prefix that Encode accepts. Invariant: the prefix of
+            // length minimum is taken as encodable, the one of length maximum is not. Example with
+            // num 100: the first probe is (2711+100)/2 = 1405.
+            do {
+                i = (maximum + minimum) / 2;
+                if (Encode(text.Substring(0, i), true) <= 0) {
+                    maximum = i;
+                } else {
+                    minimum = i;
+                }
+            } while (maximum - minimum > 1);
+            // Never below data.Length, even when data itself does not encode.
+            return minimum;
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)  {
+            // Only the finalizer path, disposing false, releases state and then chains to the
+            // base. An explicit Dispose(true) does nothing here.
+            if (disposing) {
+            } else {
+                try {
+                    dtor();
+                }
+                finally { 
+                    base.Dispose(false);
+                }
+            }
+            return;
+        }
+    }
+}

@@ -4,6 +4,7 @@ using System.Security;
 using System.Collections.Generic;
 
 
+namespace Pribevio.BarcodeGenerator {
 public class  CiBarcodeTextSpec : IDisposable {
     public Dictionary<string, string> dict;
     public static string b64_map = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/=";
@@ -248,4 +249,5 @@ public class  CiBarcodeTextSpec : IDisposable {
         GC.SuppressFinalize(this);
     }
 
+}
 }

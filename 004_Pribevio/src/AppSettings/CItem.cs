@@ -6,6 +6,61 @@ using System.Drawing.Design;
 
 namespace Pribevio.AppSettings
 {
+    // one config item: a name and a value, with an optional tag and description
+
+    public class CItem {
+        string _name;
+        object _value;
+        string _tag = "";
+        string _description = "";
+        internal CItems _itemParent;
+        internal CTree _treeRoot;
+
+        public CItem(string name) {
+            _name = name;
+        }
+
+        public string Name {
+            get { return _name; }
+        }
+
+        public object Value {
+            get { return _value; }
+            set { _value = value; }
+        }
+
+        public string Tag {
+            get { return _tag; }
+            set { _tag = (value == null) ? "" : value; }
+        }
+
+        public string Description {
+            get { return _description; }
+            set { _description = (value == null) ? "" : value; }
+        }
+
+        // an item without a value is taken as an empty string
+        public Type OriginalType {
+            get { return (_value == null) ? typeof(string) : _value.GetType(); }
+        }
+
+        // the short type name that CXmlIO writes, for example "Int32" or "CItems"
+        public string TypeName {
+            get { return OriginalType.Name; }
+        }
+
+        // the casts give the item's value, as CXmlIO reads it
+        public static explicit operator CItems(CItem item) { return (CItems)item._value; }
+        public static explicit operator CForm(CItem item) { return (CForm)item._value; }
+        public static explicit operator System.Collections.ArrayList(CItem item) { return (System.Collections.ArrayList)item._value; }
+        public static explicit operator System.Drawing.Color(CItem item) { return (System.Drawing.Color)item._value; }
+        public static explicit operator System.Drawing.Font(CItem item) { return (System.Drawing.Font)item._value; }
+        public static explicit operator System.Drawing.Size(CItem item) { return (System.Drawing.Size)item._value; }
+        public static explicit operator System.Drawing.Point(CItem item) { return (System.Drawing.Point)item._value; }
+        // any other value is written as its text in the current culture, which ConvertFromXmlToType reads back
+        public static explicit operator string(CItem item) { return (item._value == null) ? null : Convert.ToString(item._value); }
+    }
+
     // a collection class to hold config items
 
     // add attribute to use the NullCollectionEditor type editor

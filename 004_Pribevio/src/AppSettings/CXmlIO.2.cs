@@ -156,8 +156,8 @@ namespace Pribevio.AppSettings
 
 					default:
 						if (oCurItem != null) {
-							// Any type not listed above is cast to string, so only string values
-							// round-trip here; the reader returns unknown types as the raw text.
+							// Any type not listed above is cast to its text; the reader converts the
+							// types it names back and returns unknown types as the raw text.
 							xWriter.WriteElementString("Value", (string)oCurItem);
 						}
 						break;

@@ -61,6 +61,24 @@ namespace Pribevio.BarcodeGenerator {
             }
             return true;
         }
+        /// <summary>
+        /// Draws the data with the symbology chosen by Configure, at the pixel values that
+        /// Configure set.
+        /// </summary>
+        public System.Drawing.Bitmap CreateBarcode(string data)  {
+            if (m_bcType == EBarcodeType.bcPdf417 && m_Pdf417 != null) {
+                return m_Pdf417.CreateBarcodeDirect(data);
+            }
+            if (m_bcType == EBarcodeType.bcDataMatrix && m_DataMatrix != null) {
+                return m_DataMatrix.CreateBarcodeDirect(data);
+            }
+            if (m_bcType == EBarcodeType.bc1D && m_Barcodes1D != null) {
+                return m_Barcodes1D.CreateBarcodeDirect(data);
+            }
+            AddError("No barcode symbology is chosen.");
+            return null;
+        }
+
         private void InitErrors()  {
             // nicht benutzt
             return;

@@ -2,6 +2,11 @@ using System;
 using System.Runtime.ExceptionServices;
 using System.Security;
 using System.Runtime.InteropServices;
+using System.Collections.Generic;
+using System.Drawing;
+using ZXing;
+using ZXing.Common;
+using ZXing.Datamatrix;
 
 namespace Pribevio.BarcodeGenerator {
     public class CiBcEncDM {
@@ -76,6 +81,48 @@ namespace Pribevio.BarcodeGenerator {
             m_printPrecomp = (CBcEnums.EBcPrintPrecomp) 0;
             
             return ConfigureToProcess(data, -99999, -99999);
+        }
+
+        // rows by columns of each EDmSize, in its order
+        static readonly int[,] s_sizes = {
+            {10,10}, {12,12}, {14,14}, {16,16}, {18,18}, {20,20}, {22,22}, {24,24}, {26,26},
+            {32,32}, {36,36}, {40,40}, {44,44}, {48,48}, {52,52}, {64,64}, {72,72}, {80,80},
+            {88,88}, {96,96}, {104,104}, {120,120}, {132,132}, {144,144},
+            {8,18}, {8,32}, {12,26}, {12,36}, {16,36}, {16,48}
+        };
+
+        /// <summary>
+        /// The DataMatrix modules from ZXing.Net: exactly size with OneSymFixedSize, else the
+        /// smallest symbol that holds the data.
+        /// </summary>
+        protected override int Encode(string data, bool test)  {
+            Dictionary<EncodeHintType, object> hints = new Dictionary<EncodeHintType, object>();
+            if (m_sizeMode == EDmSizeMode.OneSymFixedSize) {
+                Dimension dim = new Dimension(s_sizes[(int)m_size, 1], s_sizes[(int)m_size, 0]);
+                hints[EncodeHintType.MIN_SIZE] = dim;
+                hints[EncodeHintType.MAX_SIZE] = dim;
+            }
+            try {
+                BitMatrix m = new DataMatrixWriter().encode(GetBytes(data), BarcodeFormat.DATA_MATRIX, 0, 0, hints);
+                bool[,] modules = new bool[m.Height, m.Width];
+                for (int r = 0; r < m.Height; r++) {
+                    for (int c = 0; c < m.Width; c++) {
+                        modules[r, c] = m[c, r];
+                    }
+                }
+                return KeepModules(modules, test);
+            } catch (Exception ex) {
+                m_encodeError = ex.Message;
+                return 0;
+            }
+        }
+
+        public override Bitmap CreateBarcodeDirect(string data)  {
+            return CreateSymbol(data, m_bcEnc.compression, "Module Height", true, null, GetMaximumCapacity);
+        }
+
+        public override int ConfigureToProcess(string data, double widthInch, double heightInch)  {
+            return ProcessSymbol(data, m_bcEnc.compression, widthInch, heightInch, true, null);
         }
 
         int GetMaximumCapacity(string data)  {

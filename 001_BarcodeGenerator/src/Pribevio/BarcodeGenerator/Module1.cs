@@ -136,6 +136,11 @@ namespace Pribevio.BarcodeGenerator
         {
             return GetPosition(sEnc, "OY");
         }
+
+        public static void BitmapToClipboard(System.Drawing.Bitmap bmp)
+        {
+            System.Windows.Forms.Clipboard.SetImage(bmp);
+        }
     }
 
     [Serializable]
@@ -943,9 +948,9 @@ namespace Pribevio.BarcodeGenerator
 
             Pribevio.BarcodeGenerator.EScannerType x;
             if (ToBeFaxed == false)
-                x = Pribevio.BarcodeGenerator.EScannerType.Ccd;
+                x = Pribevio.BarcodeGenerator.EScannerType.Unknown;
             else
-                x = Pribevio.BarcodeGenerator.EScannerType.Faxed;
+                x = Pribevio.BarcodeGenerator.EScannerType.FaxStd;
 
             scannerType = (Pribevio.BarcodeGenerator.EScannerType)x;
 
@@ -962,6 +967,86 @@ namespace Pribevio.BarcodeGenerator
         public Pribevio.BarcodeGenerator.EBarcodeSymbology lastSymbology
         {
             get { return (Pribevio.BarcodeGenerator.EBarcodeSymbology)m_bcEnc->lastSymbology; }
+        }
+
+        /// <summary>
+        /// The bars of one symbology from ZXing.Net, with Code 39's modulo-43 check character
+        /// when optChecksum is set; null when the symbology can't hold the data.
+        /// </summary>
+        private bool[] EncodeBars(string data, Pribevio.BarcodeGenerator.EBarcodeSymbology symbology)
+        {
+            try
+            {
+                switch (symbology)
+                {
+                    case Pribevio.BarcodeGenerator.EBarcodeSymbology.Code128:
+                        return new ZXing.OneD.Code128Writer().encode(data);
+                    case Pribevio.BarcodeGenerator.EBarcodeSymbology.Code93:
+                        return new ZXing.OneD.Code93Writer().encode(data);
+                    case Pribevio.BarcodeGenerator.EBarcodeSymbology.Code39:
+                        if (m_bcEnc->optChecksum != 0)
+                        {
+                            const string alphabet = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ-. $/+%";
+                            int sum = 0;
+                            foreach (char c in data)
+                            {
+                                if (alphabet.IndexOf(c) < 0)
+                                    throw new Exception("Code 39 has no check character for '" + c + "'.");
+                                sum += alphabet.IndexOf(c);
+                            }
+                            data = data + alphabet[sum % 43];
+                        }
+                        return new ZXing.OneD.Code39Writer().encode(data);
+                }
+                m_encodeError = "Unknown symbology " + (int)symbology + ".";
+            }
+            catch (Exception ex)
+            {
+                m_encodeError = ex.Message;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Smallest1D takes the narrowest of Code 128, Code 39 and Code 93 that holds the data;
+        /// lastSymbology tells which one was taken.
+        /// </summary>
+        protected override int Encode(string data, bool test)
+        {
+            string bytes = GetBytes(data);
+            Pribevio.BarcodeGenerator.EBarcodeSymbology symbology = (Pribevio.BarcodeGenerator.EBarcodeSymbology)m_bcEnc->symbology;
+            Pribevio.BarcodeGenerator.EBarcodeSymbology[] tries = { symbology };
+            if (symbology == Pribevio.BarcodeGenerator.EBarcodeSymbology.Smallest1D)
+                tries = new Pribevio.BarcodeGenerator.EBarcodeSymbology[] { Pribevio.BarcodeGenerator.EBarcodeSymbology.Code128, Pribevio.BarcodeGenerator.EBarcodeSymbology.Code39, Pribevio.BarcodeGenerator.EBarcodeSymbology.Code93 };
+
+            bool[] best = null;
+            foreach (Pribevio.BarcodeGenerator.EBarcodeSymbology tryOne in tries)
+            {
+                bool[] bars = EncodeBars(bytes, tryOne);
+                if (bars != null && (best == null || bars.Length < best.Length))
+                {
+                    best = bars;
+                    if (!test)
+                        m_bcEnc->lastSymbology = (int)tryOne;
+                }
+            }
+            if (best == null)
+                return 0;
+
+            bool[,] modules = new bool[1, best.Length];
+            for (int i = 0; i < best.Length; i++)
+                modules[0, i] = best[i];
+            return KeepModules(modules, test);
+        }
+
+        public override Bitmap CreateBarcodeDirect(string data)
+        {
+            return CreateSymbol(data, EBcCompression.ComprNone, "Bar Height", false, m_printSymbolText ? data : null, null);
+        }
+
+        public override int ConfigureToProcess(string data, double widthInch, double heightInch)
+        {
+            return ProcessSymbol(data, EBcCompression.ComprNone, widthInch, heightInch, false, m_printSymbolText ? data : null);
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]

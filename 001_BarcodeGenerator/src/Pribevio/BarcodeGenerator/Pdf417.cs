@@ -2,6 +2,12 @@ using System;
 using System.Runtime.ExceptionServices;
 using System.Security;
 using System.Runtime.InteropServices;
+using System.Collections.Generic;
+using System.Drawing;
+using ZXing;
+using ZXing.Common;
+using ZXing.PDF417;
+using ZXing.PDF417.Internal;
 
 namespace Pribevio.BarcodeGenerator {
     public class CiBcEncPdf {
@@ -82,6 +88,61 @@ namespace Pribevio.BarcodeGenerator {
             // -99999 is passed for both sizes, as ConfigureToProcess expects from quick
             // configuration.
             return ConfigureToProcess(data, -99999, -99999);
+        }
+
+        private void dtor()  {
+            m_bcEnc = null;
+            return;
+        }
+
+        /// <summary>
+        /// The PDF417 modules from ZXing.Net, one pixel a module and a row. sizeMode decides which
+        /// of rows and cols stay as set; 0 leaves that one free.
+        /// </summary>
+        protected override int Encode(string data, bool test)  {
+            int minCols = 1, maxCols = 30, minRows = 3, maxRows = 90;
+            if (m_bcEnc.cols > 0 && m_sizeMode != EPdfSizeMode.FixedRows) {
+                minCols = maxCols = m_bcEnc.cols;
+            }
+            if (m_bcEnc.rows > 0 && m_sizeMode != EPdfSizeMode.FixedCols) {
+                minRows = maxRows = m_bcEnc.rows;
+            }
+            Dictionary<EncodeHintType, object> hints = new Dictionary<EncodeHintType, object>();
+            hints[EncodeHintType.PDF417_DIMENSIONS] = new Dimensions(minCols, maxCols, minRows, maxRows);
+            hints[EncodeHintType.ERROR_CORRECTION] = (PDF417ErrorCorrectionLevel)m_bcEnc.eccLevel;
+            hints[EncodeHintType.PDF417_COMPACT] = m_bcEnc.truncated != 0;
+            hints[EncodeHintType.MARGIN] = 0;
+            hints[EncodeHintType.PDF417_ASPECT_RATIO] = 1;
+            try {
+                VerifyInt(m_bcEnc.eccLevel, "eccLevel", 0, 8);
+                BitMatrix m = new PDF417Writer().encode(GetBytes(data), BarcodeFormat.PDF_417, 0, 0, hints);
+                // Every row starts with a dark module; ZXing turns a symbol taller than wide on its
+                // side, and it is turned back here.
+                bool turned = false;
+                for (int y = 0; y < m.Height; y++) {
+                    turned |= !m[0, y];
+                }
+                int rows = turned ? m.Width : m.Height;
+                int cols = turned ? m.Height : m.Width;
+                bool[,] modules = new bool[rows, cols];
+                for (int r = 0; r < rows; r++) {
+                    for (int c = 0; c < cols; c++) {
+                        modules[r, c] = turned ? m[rows - 1 - r, c] : m[c, r];
+                    }
+                }
+                return KeepModules(modules, test);
+            } catch (Exception ex) {
+                m_encodeError = ex.Message;
+                return 0;
+            }
+        }
+
+        public override Bitmap CreateBarcodeDirect(string data)  {
+            return CreateSymbol(data, m_bcEnc.compression, "Row Height", true, null, GetMaximumCapacity);
+        }
+
+        public override int ConfigureToProcess(string data, double widthInch, double heightInch)  {
+            return ProcessSymbol(data, m_bcEnc.compression, widthInch, heightInch, true, null);
         }
 
         int GetMaximumCapacity(string data)  {

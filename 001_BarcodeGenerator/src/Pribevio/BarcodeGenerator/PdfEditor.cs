@@ -46,6 +46,31 @@ namespace Pribevio.BarcodeGenerator {
             return result;
         }
 
+        public void Open(string fileIn)  {
+            m_editor.Open(fileIn);
+        }
+
+        public void Save(string fileOut)  {
+            m_editor.Save(fileOut);
+        }
+
+        /// <summary>
+        /// Draws the barcode of config and data on page (1 is the first), left and top inches from
+        /// the page's top-left corner. -98765.0 takes the position from the configuration's OX or
+        /// OY. False when the page does not exist.
+        /// </summary>
+        public bool AddBarcode(int page, double left, double top, string config, string data)  {
+            if (left == -98765.0) {
+                left = Utility.GetXPosition(config);
+            }
+            if (top == -98765.0) {
+                top = Utility.GetYPosition(config);
+            }
+            Barcode barcode = new Barcode();
+            barcode.Configure(config);
+            return m_editor.DrawBitmap(page, left, top, barcode.CreateBarcode(data));
+        }
+
         private void InitErrors()  {
             // nicht benutzt
             return;

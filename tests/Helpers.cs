@@ -9,6 +9,29 @@ using Xunit;
 
 static class Helpers
 {
+    public static string Decode(System.Drawing.Bitmap bmp)
+    {
+        ZXing.BarcodeReader reader = new ZXing.BarcodeReader();
+        reader.Options.TryHarder = true;
+        ZXing.Result result = reader.Decode(bmp);
+        return result == null ? null : result.Text;
+    }
+
+    /// <summary>
+    /// An enciphered configuration piece, made with the project's placeholder key.
+    /// </summary>
+    public static string Encipher(string plain)
+    {
+        string crypted = Pribevio.BarcodeGenerator.CiBarcodeTextSpec.CryptSimple(plain, Pribevio.BarcodeGenerator.CiBarcodeTextSpec.scrypt);
+        byte[] bytes = new byte[crypted.Length];
+        for (int i = 0; i < crypted.Length; i++)
+            bytes[i] = (byte)crypted[i];
+        string payload = Convert.ToBase64String(bytes);
+        char b = (char)Pribevio.BarcodeGenerator.CiBarcodeTextSpec.Base64Checkdigit(payload, 20);
+        char a = (char)Pribevio.BarcodeGenerator.CiBarcodeTextSpec.Base64Checkdigit(b + payload, 15);
+        return "yQx" + a + b + payload;
+    }
+
     public static string TempDir()
     {
         string dir = Path.Combine(Path.GetTempPath(), "bfd-tests-" + Guid.NewGuid().ToString("N"));

@@ -255,5 +255,20 @@ namespace Pribevio.BarcodeGenerator
                 m_modules = modules;
             return modules.GetLength(1);
         }
+
+        /// <summary>
+        /// Keeps a 2D writer's matrix, one pixel a module, as modules; turned undoes a quarter
+        /// turn of the writer's.
+        /// </summary>
+        protected int KeepModules(ZXing.Common.BitMatrix m, bool turned, bool test)
+        {
+            int rows = turned ? m.Width : m.Height;
+            int cols = turned ? m.Height : m.Width;
+            bool[,] modules = new bool[rows, cols];
+            for (int r = 0; r < rows; r++)
+                for (int c = 0; c < cols; c++)
+                    modules[r, c] = turned ? m[rows - 1 - r, c] : m[c, r];
+            return KeepModules(modules, test);
+        }
     }
 }

@@ -104,13 +104,7 @@ namespace Pribevio.BarcodeGenerator {
             }
             try {
                 BitMatrix m = new DataMatrixWriter().encode(GetBytes(data), BarcodeFormat.DATA_MATRIX, 0, 0, hints);
-                bool[,] modules = new bool[m.Height, m.Width];
-                for (int r = 0; r < m.Height; r++) {
-                    for (int c = 0; c < m.Width; c++) {
-                        modules[r, c] = m[c, r];
-                    }
-                }
-                return KeepModules(modules, test);
+                return KeepModules(m, false, test);
             } catch (Exception ex) {
                 m_encodeError = ex.Message;
                 return 0;

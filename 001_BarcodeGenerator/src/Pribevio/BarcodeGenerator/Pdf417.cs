@@ -122,15 +122,7 @@ namespace Pribevio.BarcodeGenerator {
                 for (int y = 0; y < m.Height; y++) {
                     turned |= !m[0, y];
                 }
-                int rows = turned ? m.Width : m.Height;
-                int cols = turned ? m.Height : m.Width;
-                bool[,] modules = new bool[rows, cols];
-                for (int r = 0; r < rows; r++) {
-                    for (int c = 0; c < cols; c++) {
-                        modules[r, c] = turned ? m[rows - 1 - r, c] : m[c, r];
-                    }
-                }
-                return KeepModules(modules, test);
+                return KeepModules(m, turned, test);
             } catch (Exception ex) {
                 m_encodeError = ex.Message;
                 return 0;

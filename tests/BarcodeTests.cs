@@ -64,6 +64,15 @@ public class BarcodeTests
     }
 
     [Fact]
+    public void FixedRowsWithFreeColumnsGiveExactlyThoseRows()
+    {
+        string data = "Twelve rows of PDF417 please, with some text";
+        Bitmap bmp = Draw("SYPD|MW2|MH6|SM0|RW12|", data);
+        Assert.Equal(12 * 6, bmp.Height);
+        Assert.Equal(data, Helpers.Decode(bmp));
+    }
+
+    [Fact]
     public void PrecompWidensOrNarrowsTheDarkRunsInsideTheSameSize()
     {
         Bitmap none = Draw("SY1D|TY2|MW4|MH20|TX0|CS0|AX0|", "AB");

@@ -38,6 +38,24 @@ public class SettingsTestForm : Form
     }
 }
 
+// a form of the program as designed: the settings control hooks only direct subclasses of Form
+public class DesignedForm : Form
+{
+    public DesignedForm(string name, string dir, bool withCheckBox)
+    {
+        Name = name;
+        StartPosition = FormStartPosition.Manual;
+        Bounds = new Rectangle(50, 60, 480, 380);
+        ComboBox cb = new ComboBox() { Name = "cbCityMRU" };
+        cb.Items.AddRange(new object[] { "Bern", "Rome" });
+        cb.SelectedIndex = 1;
+        Controls.AddRange(new Control[] { new TextBox() { Name = "txtNote", Text = "designed" }, cb });
+        if (withCheckBox)
+            Controls.Add(new CheckBox() { Name = "chkNew", Checked = true });
+        Controls.Add(new CiFormSettingsCtrl() { filePath = dir });
+    }
+}
+
 public class SettingsTests
 {
     static string DefaultFile(string dir)
@@ -101,6 +119,29 @@ public class SettingsTests
         Assert.Equal(new object[] { "cyan" }, new ArrayList(f2.cbColorMRU.Items).ToArray());
         Assert.Equal("cyan", f2.cbColorMRU.SelectedItem);
         f2.Close();
+    }
+
+    [Fact]
+    public void ControlsThatTheFileHoldsNoValueForKeepTheirDesignedValues()
+    {
+        string dir = Helpers.TempDir();
+        Form one = new DesignedForm("FormOne", dir, false);
+        one.Show();
+        one.Controls["txtNote"].Text = "typed";
+        one.Close();
+
+        foreach (string name in new[] { "FormTwo", "FormOne" })
+        {
+            Form f = new DesignedForm(name, dir, true);
+            f.Show();
+            ComboBox cb = (ComboBox)f.Controls["cbCityMRU"];
+            Assert.Equal(f.Name == "FormOne" ? "typed" : "designed", f.Controls["txtNote"].Text);
+            Assert.True(((CheckBox)f.Controls["chkNew"]).Checked);
+            Assert.Equal(new object[] { "Bern", "Rome" }, new ArrayList(cb.Items).ToArray());
+            Assert.Equal("Rome", cb.SelectedItem);
+            Assert.Equal(new Rectangle(50, 60, 480, 380), f.Bounds);
+            f.Close();
+        }
     }
 
     [Fact]

@@ -36,7 +36,8 @@ namespace Pribevio.AppSettings
         }
 
         /// <summary>
-        /// A value that a control refuses is skipped, so one stale entry never stops the rest.
+        /// A value that a control refuses is skipped, so one stale entry never stops the rest. A
+        /// control that the file holds no value for is left as it is.
         /// </summary>
         public static void SetAllPropertiesFromBag(CTree tree, Form form, string formName)
         {
@@ -46,6 +47,10 @@ namespace Pribevio.AppSettings
                 if( ctl == null || !(ctlItem.Value is CItems) ) continue;
 
                 CItems props= (CItems)ctlItem.Value;
+                bool inFile= false;
+                foreach( CItem prop in props ) inFile |= prop.Value != null;
+                if( !inFile ) continue;
+
                 foreach( CItem prop in props )
                 {
                     try

@@ -115,7 +115,19 @@ namespace Pribevio.BarcodeGenerator {
             hints[EncodeHintType.PDF417_ASPECT_RATIO] = 1;
             try {
                 VerifyInt(m_bcEnc.eccLevel, "eccLevel", 0, 8);
-                BitMatrix m = new PDF417Writer().encode(GetBytes(data), BarcodeFormat.PDF_417, 0, 0, hints);
+                // ZXing takes only a column count whose own row count equals the fixed rows; with the
+                // columns free each count is tried in turn, and the first that fits is padded to them.
+                bool freeCols = minRows == maxRows && minCols != maxCols;
+                BitMatrix m = null;
+                for (int c = minCols; m == null; c++) {
+                    if (freeCols) {
+                        hints[EncodeHintType.PDF417_DIMENSIONS] = new Dimensions(c, c, minRows, maxRows);
+                    }
+                    try {
+                        m = new PDF417Writer().encode(GetBytes(data), BarcodeFormat.PDF_417, 0, 0, hints);
+                    } catch (WriterException) when (freeCols && c < maxCols) {
+                    }
+                }
                 // Every row starts with a dark module; ZXing turns a symbol taller than wide on its
                 // side, and it is turned back here.
                 bool turned = false;

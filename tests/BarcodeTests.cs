@@ -138,10 +138,20 @@ public class BarcodeTests
         pdf.printerType = (EPrinterType)400;
         Assert.Equal(400, pdf.printDpi);
         Assert.Equal(EPrinterType.Direct, pdf.printerType);
+        // a resolution past printDpi's limit is refused and leaves the type as it was
+        Assert.Throws<Exception>(() => pdf.printerType = (EPrinterType)5000);
+        Assert.Equal(EPrinterType.Direct, pdf.printerType);
+        Assert.Equal(400, pdf.printDpi);
 
         pdf.printPrecomp = EPrintPrecomp.Darker;
         pdf.CreateBarcode("direct pdf");
         Assert.Equal((int)Math.Ceiling(2 * pdf.moduleWidthPix / 10.0), pdf.printPrecompX);
+        // a wide module at a high resolution: the precomp stays within the 10 pixels it takes
+        pdf.printDpi = 1200;
+        pdf.moduleWidth = 40;
+        pdf.printPrecomp = EPrintPrecomp.Darkest;
+        Assert.Equal("direct pdf", Helpers.Decode(pdf.CreateBarcode("direct pdf")));
+        Assert.Equal(10, pdf.printPrecompX);
 
         DataMatrix dm = new DataMatrix();
         Assert.True(dm.ConfigureQuick("quick", true) > 0);
@@ -155,6 +165,10 @@ public class BarcodeTests
         dm.size = EDmSize.Dm10x10;
         Assert.Equal(0, dm.ConfigureToProcess("far too long for the smallest symbol", -99999, -99999));
         Assert.Throws<Exception>(() => dm.CreateBarcode("far too long for the smallest symbol"));
+        // an explicit Dispose releases the encoder at once
+        using (dm) {
+        }
+        Assert.Throws<NullReferenceException>(() => dm.compression);
 
         Barcodes1D bars = new Barcodes1D();
         Assert.True(bars.ConfigureQuick("12345", true) > 0);

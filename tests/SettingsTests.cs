@@ -56,6 +56,14 @@ public class DesignedForm : Form
     }
 }
 
+// a form of the program derived from another of its forms
+public class DerivedForm : DesignedForm
+{
+    public DerivedForm(string dir) : base("DerivedForm", dir, false)
+    {
+    }
+}
+
 public class SettingsTests
 {
     static string DefaultFile(string dir)
@@ -223,6 +231,13 @@ public class SettingsTests
 
         Assert.False(CiFormSettingsCtrl.ControlFromXml(panel, "not settings"));
         Assert.Equal("first", box.Text);
+
+        // a form whose class derives from another form class is used directly too
+        Form derived = new DerivedForm(Helpers.TempDir());
+        string formXml = CiFormSettingsCtrl.ControlToXml(derived, compress);
+        derived.Controls["txtNote"].Text = "changed";
+        Assert.True(CiFormSettingsCtrl.ControlFromXml(derived, formXml));
+        Assert.Equal("designed", derived.Controls["txtNote"].Text);
     }
 
     [Theory]
@@ -230,7 +245,8 @@ public class SettingsTests
     [InlineData(CompressionAlgorithm.Deflate)]
     public void StringCompressionBothWays(CompressionAlgorithm alg)
     {
-        string text = "Grüße, settings " + new string('x', 500);
+        // the surrogate pair takes bytes 6 to 9, across the first 8-byte read
+        string text = "Grü\U0001F600ße, settings " + new string('x', 500);
         string packed, plain, any;
         Assert.True(StringCompression.CompressString(text, out packed, alg));
         Assert.True(packed.Length < text.Length);
@@ -247,7 +263,11 @@ public class SettingsTests
         string dir = Helpers.TempDir();
         CTree tree = new CTree();
         tree.Init(dir, "types.xml");
+        // an empty form, list or collection is a self-closing element, and the next one follows it
+        tree.Forms.Add("Empty");
         CItems items = tree.Forms.Add("Types").Items;
+        items.Add("emptyList", new ArrayList());
+        items.Add("emptyItems", new CItems(tree));
         object[] values = { true, (byte)7, 'c', new DateTime(2026, 12, 13, 15, 30, 0), 12.5m, 2.25, (short)-3, 123456, 9876543210L,
             1.5f, (ushort)3, (uint)4, (ulong)5, "text", new Size(3, 4), new Point(-5, 6), Color.FromArgb(10, 20, 30, 40) };
         for (int i = 0; i < values.Length; i++)
@@ -263,6 +283,8 @@ public class SettingsTests
         back.Init(dir, "types.xml");
         Assert.True(back.Load());
         CItems got = back.Forms.Add("Types").Items;
+        Assert.Empty((ArrayList)got["emptyList"].Value);
+        Assert.Empty((CItems)got["emptyItems"].Value);
         for (int i = 0; i < values.Length; i++)
         {
             Assert.Equal(values[i].GetType(), got["v" + i].Value.GetType());

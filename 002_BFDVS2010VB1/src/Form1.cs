@@ -204,8 +204,11 @@ namespace BFD_VS2010_VB_1 {
         private Bitmap PicboxBarcodeBitmap;
 
         private void btnGenerate_Click(object sender, EventArgs e) {
-            // The old preview is cleared first, so a failed Configure or CreateBarcode leaves the
-            // box blank rather than showing a stale barcode.
+            // The old preview is released and cleared first, so a failed Configure or CreateBarcode
+            // leaves the box blank rather than showing a stale barcode.
+            if (PicboxBarcodeBitmap != null) {
+                PicboxBarcodeBitmap.Dispose();
+            }
             PicboxBarcodeBitmap = null;
 
             try {
@@ -272,8 +275,9 @@ namespace BFD_VS2010_VB_1 {
                     // cancelled.
                     Barcode csharpBarcode = new Barcode();
                     csharpBarcode.Configure(txtConfig.Text);
-                    System.Drawing.Bitmap theImage = csharpBarcode.CreateBarcode(txtData.Text);
-                    theImage.Save(saveFileDialog1.FileName);
+                    using (System.Drawing.Bitmap theImage = csharpBarcode.CreateBarcode(txtData.Text)) {
+                        theImage.Save(saveFileDialog1.FileName);
+                    }
                     SaveSettings();
                 }
             }

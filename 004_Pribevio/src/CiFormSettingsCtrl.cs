@@ -361,7 +361,8 @@ namespace Pribevio
         private void CiFormSettingsCtrl_ParentChanged(object sender, System.EventArgs e)
         {
             // Only direct subclasses of Form are accepted; deeper subclasses never hook Load or
-            // Closing.
+            // Closing, and neither does a removal, which leaves no parent.
+            if( Parent == null ) return;
             Type componentType= Parent.GetType().BaseType;
             if( componentType != typeof(Form) ) return;
 
@@ -427,22 +428,23 @@ namespace Pribevio
 
         /// <summary>
         /// Temporarily moves ctl into a scratch form named "Root" so it is stored under that
-        /// section; a Form-derived ctl is used directly. The parent is restored in finally, but a
-        /// control that had none stays in the scratch form. If compression fails, the result is "",
-        /// not the plain XML.
+        /// section; a Form-derived ctl is used directly. The parent is restored in finally, a
+        /// control that had none is left without one, and the scratch form is disposed. If
+        /// compression fails, the result is "", not the plain XML.
         /// </summary>
         public static string ControlToXml( System.Windows.Forms.Control ctl, bool bCompress )
         {
             System.Windows.Forms.Control oldParent= ctl.Parent;
+            Form scratch= new Form();
             try
             {
-                Form frmIn= new Form();
+                Form frmIn= scratch;
                 frmIn.Name = "Root";
 
                 Type componentType= ctl.GetType();
 
                 // all container classes
-                if( componentType.BaseType == typeof(System.Windows.Forms.Form) )
+                if( typeof(System.Windows.Forms.Form).IsAssignableFrom( componentType ) )
                 {
                     frmIn= (Form)ctl;
                 }
@@ -475,6 +477,8 @@ namespace Pribevio
                 {
                     ctl.Parent= oldParent;
                 }
+                scratch.Controls.Remove( ctl );
+                scratch.Dispose();
 
             }
         }
@@ -487,15 +491,16 @@ namespace Pribevio
         public static bool ControlFromXml( System.Windows.Forms.Control ctl, string from )
         {
             System.Windows.Forms.Control oldParent= ctl.Parent;
+            Form scratch= new Form();
             try
             {
-                Form frmIn= new Form();
+                Form frmIn= scratch;
                 frmIn.Name = "Root";
 
                 Type componentType= ctl.GetType();
 
                 // all container classes
-                if( componentType.BaseType == typeof(System.Windows.Forms.Form) )
+                if( typeof(System.Windows.Forms.Form).IsAssignableFrom( componentType ) )
                 {
                     frmIn= (Form)ctl;
                 }
@@ -538,6 +543,8 @@ namespace Pribevio
                 {
                     ctl.Parent= oldParent;
                 }
+                scratch.Controls.Remove( ctl );
+                scratch.Dispose();
 
             }
         }

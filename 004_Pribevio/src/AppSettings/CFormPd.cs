@@ -35,7 +35,7 @@ namespace Pribevio.AppSettings
         {
             get 
             {
-                return _curForm.GetType();
+                return _curForm.Items.GetType();
             }
         }
 
@@ -43,7 +43,7 @@ namespace Pribevio.AppSettings
         {
             get 
             {
-                return _curForm.Items.GetType();
+                return _curForm.GetType();
             }
         }
 

@@ -265,7 +265,9 @@ namespace Pribevio.AppSettings
 
 			parentItem.Value = subItems;
             initDepth = xReader.Depth;
-			while (xReader.Read()) {
+			// A self-closing Item holds no sub-items: reading on would step onto its next sibling.
+			bool isEmpty = xReader.IsEmptyElement;
+			while (!isEmpty && xReader.Read()) {
 				if (initDepth==xReader.Depth) {
 					break;
 				}
@@ -341,6 +343,12 @@ namespace Pribevio.AppSettings
 			string  typeInXml;
 			ArrayList oArr = new ArrayList();
 
+			// An empty list is written as a self-closing Item; reading on would step onto its next
+			// sibling, so it is taken as it stands.
+			if (xReader.IsEmptyElement) {
+				parentItem.Value = oArr;
+				return;
+			}
 			while (xReader.Read()) {
 				if (xReader.NodeType == XmlNodeType.Element && xReader.Name == "ArrayList") {
 					initDepth = xReader.Depth;
@@ -406,6 +414,10 @@ namespace Pribevio.AppSettings
 			int initDepth = 0;
 
 			initDepth = xReader.Depth;
+			// A form with no items is a self-closing element, followed at once by the next one.
+			if (xReader.IsEmptyElement) {
+				return;
+			}
 			while (xReader.Read()) {
 				CTree.point++;
 				if (initDepth==xReader.Depth) {
@@ -521,7 +533,10 @@ namespace Pribevio.AppSettings
 				xWriter = new XmlTextWriter(ms, Encoding.UTF8);
 				// Only _forms is set because writing does not use _tree.
 				CXmlIO x = new CXmlIO() { _forms=host._tree.Forms };
-				x.WriteToXmlWriter(xWriter);
+				// A failed write leaves the text cut short; it is reported as the catch below does.
+				if (!x.WriteToXmlWriter(xWriter)) {
+					throw new Exception(x._lastXmlError);
+				}
 				// Rewinds the stream after the writer has flushed so the whole text is read back;
 				// the UTF-8 byte order mark is handled by the StreamReader.
 				ms.Position = 0;

@@ -550,10 +550,11 @@ namespace Pribevio.AppSettings
         /// </summary>
         public static string GetOpenFileName( string sFileName )
         {
-            OpenFileDialog dlg = new OpenFileDialog();
+            using OpenFileDialog dlg = new OpenFileDialog();
 
             dlg.Title= "Open Settings ...";
-            dlg.InitialDirectory= sFileName;
+            // the folder of the file given, which is a full path once a file was loaded or saved
+            dlg.InitialDirectory= sFileName.Length == 0 ? "" : System.IO.Path.GetDirectoryName( sFileName );
             dlg.Filter= "Configuration Files (*." + fileExt + ")|*." + fileExt + "|All Files (*.*)|*.*" ;
             dlg.FilterIndex= 1;
 
@@ -612,7 +613,7 @@ namespace Pribevio.AppSettings
                 Utilities.SaveAllPropertiesInBag( _tree, _form, _formName );
                 bOk= _tree.Save();
 
-                return true;
+                return bOk;
             }
             catch(Exception ex)
             {
@@ -632,10 +633,11 @@ namespace Pribevio.AppSettings
         /// </summary>
         public static string GetSaveAsFileName( string sFileName )
         {
-            SaveFileDialog dlg = new SaveFileDialog();
+            using SaveFileDialog dlg = new SaveFileDialog();
 
             dlg.Title= "Save Settings As ...";
-            dlg.InitialDirectory= sFileName;
+            // the folder of the file given, which is a full path once a file was loaded or saved
+            dlg.InitialDirectory= sFileName.Length == 0 ? "" : System.IO.Path.GetDirectoryName( sFileName );
             dlg.Filter= "Configuration Files (*." + fileExt + ")|*." + fileExt ;
             dlg.FilterIndex= 1;
 

@@ -65,15 +65,17 @@ namespace Pribevio.Compression
                         byte[] gzBuffer = Convert.FromBase64String(in_string);
                         MemoryStream ms = new MemoryStream(gzBuffer);
                         GZipStream zip = new GZipStream(ms, CompressionMode.Decompress);
+                        MemoryStream unpacked = new MemoryStream();
                         int read;
 
-                        // Reads at most 8 bytes per call and decodes each chunk on its own before
-                        // appending it.
+                        // Reads at most 8 bytes per call; the bytes are decoded once at the end, so
+                        // a char or surrogate pair split between two reads stays whole.
                         while( (read= zip.Read(buffer, 0, 8))>0 )
                         {
                             totalLength+= read;
-                            out_string+= Encoding.Unicode.GetString( buffer, 0, read );
+                            unpacked.Write( buffer, 0, read );
                         }
+                        out_string= Encoding.Unicode.GetString( unpacked.ToArray() );
                         zip.Close( );
                         res= true;
 
@@ -94,13 +96,15 @@ namespace Pribevio.Compression
                         byte[] gzBuffer = Convert.FromBase64String(in_string);
                         MemoryStream ms = new MemoryStream(gzBuffer);
                         DeflateStream zip = new DeflateStream(ms, CompressionMode.Decompress);
+                        MemoryStream unpacked = new MemoryStream();
                         int read;
 
                         while( (read= zip.Read(buffer, 0, 8))>0 )
                         {
                             totalLength+= read;
-                            out_string+= Encoding.Unicode.GetString( buffer, 0, read );
+                            unpacked.Write( buffer, 0, read );
                         }
+                        out_string= Encoding.Unicode.GetString( unpacked.ToArray() );
                         zip.Close( );
                         res= true;
 

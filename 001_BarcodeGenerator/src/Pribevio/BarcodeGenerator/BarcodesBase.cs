@@ -40,11 +40,11 @@ namespace Pribevio.BarcodeGenerator
         }
 
         /// <summary>
-        /// Frees the native memory at once, by the same path as the finalizer.
+        /// Frees the native memory at once; the finalizer then has nothing left to do.
         /// </summary>
         public void Dispose()
         {
-            Dispose(false);
+            Dispose(true);
             GC.SuppressFinalize(this);
         }
 

@@ -126,8 +126,11 @@ namespace Pribevio.BarcodeGenerator {
             string text = data;
             int num = data.Length;
             Random random = new Random(1);
-            // Same padding as in Pdf417, to a length above 3117. An empty input gives the same
-            // failure.
+            // Same padding as in Pdf417, to a length above 3117. An empty input has nothing to pad
+            // with, and gives no estimate.
+            if (num == 0) {
+                return 0;
+            }
             for (diff = 3117 - num; 0 <= diff; --diff) {
                 rnum = random.Next(0, num);
                 text = text + data.Substring(rnum, 1);
@@ -149,15 +152,12 @@ namespace Pribevio.BarcodeGenerator {
         
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)  {
-            // Only the finalizer path releases state. Dispose(true) is a no-op.
-            if (disposing) {
-            } else {
-                try {
-                    dtor();
-                }
-                finally { 
-                    base.Dispose(false);
-                }
+            // An explicit Dispose and the finalizer both release state and chain to the base.
+            try {
+                dtor();
+            }
+            finally { 
+                base.Dispose(disposing);
             }
             return;
         }

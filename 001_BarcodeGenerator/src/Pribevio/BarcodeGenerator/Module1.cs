@@ -284,12 +284,10 @@ namespace Pribevio.BarcodeGenerator
                 if ((int)value > 10000)
                     throw new Exception(string.Format("Invalid value of '{0}'.  Max Limit={1}.  Value={2}", s, 10000, (int)value));
 
-                m_printerType = value;
-
                 // The named printer types map to fixed resolutions, and Unknown and PrinterPdf
                 // both use 200 dpi. Any other value above 2 is taken as a resolution in dpi and
                 // the type becomes Direct. printDpi checks that resolution, so a value such as
-                // 5000 passes the 10000 limit here but throws there.
+                // 5000 passes the 10000 limit here but throws there, before the type is stored.
                 switch (value)
                 {
                     case Pribevio.BarcodeGenerator.EPrinterType.Printer200Dpi:
@@ -317,10 +315,11 @@ namespace Pribevio.BarcodeGenerator
                         if ((int)value > 2)
                         {
                             printDpi = (int)value;
-                            m_printerType = Pribevio.BarcodeGenerator.EPrinterType.Direct;
+                            value = Pribevio.BarcodeGenerator.EPrinterType.Direct;
                         }
                         break;
                 }
+                m_printerType = value;
             }
         }
 
@@ -591,8 +590,9 @@ namespace Pribevio.BarcodeGenerator
                 // pixel module, ceil(1.2) gives 2 pixels.
                 int precomp = (int)Math.Ceiling(Math.Abs((int)x) * (rX * 10.0) / 100.0);
                 // The precomp is capped one pixel below the module width, so a bar can never
-                // shrink to zero. A 1 pixel module therefore always gets 0.
-                precomp = Math.Min(m_bcGen->mwidth - 1, precomp);
+                // shrink to zero, and at the 10 pixels that printPrecompX and printPrecompY take.
+                // A 1 pixel module therefore always gets 0.
+                precomp = Math.Min(Math.Min(m_bcGen->mwidth - 1, precomp), 10);
 
                 x = (Pribevio.BarcodeGenerator.EPrintPrecomp)m_printPrecomp;
                 // The sign of the level sets whether bars grow or shrink. X and Y get the same
@@ -849,11 +849,8 @@ namespace Pribevio.BarcodeGenerator
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool disposing)
         {
-            // Native cleanup runs only on the finalizer path. A call with true frees nothing here.
-            if (disposing == false)
-            {
-                Destructor();
-            }
+            // Native cleanup runs on both paths, an explicit Dispose and the finalizer.
+            Destructor();
         }
    }
 
@@ -1052,17 +1049,14 @@ namespace Pribevio.BarcodeGenerator
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         protected override void Dispose(bool disposing)
         {
-            if (disposing == false)
+            // The base class cleanup runs even if the encoder teardown throws.
+            try
             {
-                // The base class cleanup runs even if the encoder teardown throws.
-                try
-                {
-                    Destructor();
-                }
-                finally
-                {
-                    base.Dispose(false);
-                }
+                Destructor();
+            }
+            finally
+            {
+                base.Dispose(disposing);
             }
         }
 

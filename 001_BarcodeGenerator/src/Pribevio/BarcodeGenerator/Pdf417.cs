@@ -158,8 +158,11 @@ namespace Pribevio.BarcodeGenerator {
             // The fixed seed makes the padding, and so the result, repeatable for the same input.
             Random random = new Random(1);
             // Pads the text with characters drawn from the input itself until it is longer than
-            // 2711, so every prefix tried in the search is available. Loops forever, or throws
-            // from Next, when data is empty.
+            // 2711, so every prefix tried in the search is available. Empty data has nothing to
+            // pad with, and gives no estimate (0), which PrintMaxSizes leaves out.
+            if (num == 0) {
+                return 0;
+            }
             for (diff = 2711 - num; 0 <= diff; --diff) {
                 rnum = random.Next(0, num);
                 text = text + data.Substring(rnum, 1);
@@ -183,16 +186,12 @@ namespace Pribevio.BarcodeGenerator {
 
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)  {
-            // Only the finalizer path, disposing false, releases state and then chains to the
-            // base. An explicit Dispose(true) does nothing here.
-            if (disposing) {
-            } else {
-                try {
-                    dtor();
-                }
-                finally { 
-                    base.Dispose(false);
-                }
+            // An explicit Dispose and the finalizer both release state and chain to the base.
+            try {
+                dtor();
+            }
+            finally { 
+                base.Dispose(disposing);
             }
             return;
         }

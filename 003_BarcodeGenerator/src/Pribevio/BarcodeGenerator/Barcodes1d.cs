@@ -56,16 +56,13 @@ namespace Pribevio.BarcodeGenerator
 		{
 			// Releases the encoder before the base generator; the finally ensures the base release
 			// runs even if this one throws.
-			if (!disposing)
+			try
 			{
-				try
-				{
-					this.ReleaseEncoder();
-				}
-				finally
-				{
-					base.Dispose(false);
-				}
+				this.ReleaseEncoder();
+			}
+			finally
+			{
+				base.Dispose(disposing);
 			}
 		}
 

@@ -184,7 +184,6 @@ namespace Pribevio.BarcodeGenerator
 				}
 				// Values above the named printer types are treated as a raw DPI: for example 400
 				// sets printDpi to 400 and stores the type as Direct.
-				this.m_printerType = value;
 				switch (value)
 				{
 				case EPrinterType.Unknown:
@@ -209,13 +208,14 @@ namespace Pribevio.BarcodeGenerator
 					// Values 0 to 2 not matched above leave printDpi unchanged.
 					if ((int)value > 2)
 					{
-						// Goes through the property setter, so a value above 3200 throws after
-						// m_printerType has already been assigned.
+						// Goes through the property setter, so a value above 3200 throws before
+						// m_printerType is assigned.
 						this.printDpi = (int)value;
-						this.m_printerType = EPrinterType.Direct;
+						value = EPrinterType.Direct;
 					}
 					break;
 				}
+				this.m_printerType = value;
 			}
 		}
 
@@ -456,11 +456,8 @@ namespace Pribevio.BarcodeGenerator
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose(bool disposing)
 		{
-			// Native resources are freed only on the finalizer path (disposing false).
-			if (!disposing)
-			{
-				this.ReleaseGenerator();
-			}
+			// Native resources are freed on both paths, an explicit Dispose and the finalizer.
+			this.ReleaseGenerator();
 		}
 	}
 }

@@ -66,16 +66,14 @@ namespace Pribevio.BarcodeGenerator
 		[HandleProcessCorruptedStateExceptions]
 		protected override void Dispose(bool disposing)
 		{
-			if (!disposing)
+			// An explicit Dispose and the finalizer both release the encoder, then the base.
+			try
 			{
-				try
-				{
-					this.ReleaseEncoder();
-				}
-				finally
-				{
-					base.Dispose(false);
-				}
+				this.ReleaseEncoder();
+			}
+			finally
+			{
+				base.Dispose(disposing);
 			}
 		}
 
@@ -109,6 +107,11 @@ namespace Pribevio.BarcodeGenerator
 			int length = data.Length;
 			System.Random random = new System.Random(1);
 			// Same search as for PDF417, with the upper bound at 3117 characters.
+			if (length == 0)
+			{
+				// Nothing to pad with, so no estimate.
+				return 0;
+			}
 			int padCount = 3117 - length;
 			if (0 <= padCount)
 			{

@@ -58,6 +58,11 @@ namespace Pribevio.BarcodeGenerator
 			// A fixed seed makes the padding, and therefore the estimate, repeatable for the same
 			// input.
 			System.Random random = new System.Random(1);
+			if (length == 0)
+			{
+				// Nothing to pad with, so no estimate.
+				return 0;
+			}
 			int padCount = 2711 - length;
 			if (0 <= padCount)
 			{
@@ -94,16 +99,14 @@ namespace Pribevio.BarcodeGenerator
 		[HandleProcessCorruptedStateExceptions]
 		protected override void Dispose(bool disposing)
 		{
-			if (!disposing)
+			// An explicit Dispose and the finalizer both release the encoder, then the base.
+			try
 			{
-				try
-				{
-					this.ReleaseEncoder();
-				}
-				finally
-				{
-					base.Dispose(false);
-				}
+				this.ReleaseEncoder();
+			}
+			finally
+			{
+				base.Dispose(disposing);
 			}
 		}
 	}

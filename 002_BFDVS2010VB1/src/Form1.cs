@@ -88,14 +88,14 @@ namespace BFD_VS2010_VB_1 {
                 // The handler is detached from the old control before the field changes.
                 // Reassigning the property then neither leaves it on the old control nor attaches
                 // it twice.
-                PaintEventHandler evThis3286376 = pictureBox1_Paint;
+                PaintEventHandler handler = pictureBox1_Paint;
                 if (_pictureBox1 != null) {
-                    _pictureBox1.Paint -= evThis3286376;
+                    _pictureBox1.Paint -= handler;
                 }
 
                 _pictureBox1 = value;
                 if (_pictureBox1 != null) {
-                    _pictureBox1.Paint += evThis3286376;
+                    _pictureBox1.Paint += handler;
                 }
             }
         }
@@ -140,14 +140,14 @@ namespace BFD_VS2010_VB_1 {
             }
             [MethodImpl(MethodImplOptions.Synchronized), DebuggerNonUserCode]
             set {
-                EventHandler evThis3286461 = btnClipboard_Click;
+                EventHandler handler = btnClipboard_Click;
                 if (_btnClipboard != null) {
-                    _btnClipboard.Click -= evThis3286461;
+                    _btnClipboard.Click -= handler;
                 }
 
                 _btnClipboard = value;
                 if (_btnClipboard != null) {
-                    _btnClipboard.Click += evThis3286461;
+                    _btnClipboard.Click += handler;
                 }
             }
         }
@@ -159,14 +159,14 @@ namespace BFD_VS2010_VB_1 {
             }
             [MethodImpl(MethodImplOptions.Synchronized), DebuggerNonUserCode]
             set {
-                EventHandler evThis3286473 = btnToFile_Click;
+                EventHandler handler = btnToFile_Click;
                 if (_btnToFile != null) {
-                    _btnToFile.Click -= evThis3286473;
+                    _btnToFile.Click -= handler;
                 }
 
                 _btnToFile = value;
                 if (_btnToFile != null) {
-                    _btnToFile.Click += evThis3286473;
+                    _btnToFile.Click += handler;
                 }
             }
         }
@@ -178,14 +178,14 @@ namespace BFD_VS2010_VB_1 {
             }
             [MethodImpl(MethodImplOptions.Synchronized), DebuggerNonUserCode]
             set {
-                EventHandler evThis3286485 = btnGenerate_Click;
+                EventHandler handler = btnGenerate_Click;
                 if (_btnGenerate != null) {
-                    _btnGenerate.Click -= evThis3286485;
+                    _btnGenerate.Click -= handler;
                 }
 
                 _btnGenerate = value;
                 if (_btnGenerate != null) {
-                    _btnGenerate.Click += evThis3286485;
+                    _btnGenerate.Click += handler;
                 }
             }
         }
@@ -253,7 +253,7 @@ namespace BFD_VS2010_VB_1 {
                 // The smaller factor fits the whole bitmap while keeping its aspect ratio. For a
                 // 416x96 box and a 200x50 bitmap, x = 2.08 and y = 1.92, so s = 1.92 and the image
                 // is drawn at 384x96.
-                s = (float)Math.Min(x, y);
+                s = Math.Min(x, y);
                 System.Drawing.RectangleF dst = default(RectangleF);
 
                 // This centers the scaled image, so the spare space is split evenly. In the 416x96

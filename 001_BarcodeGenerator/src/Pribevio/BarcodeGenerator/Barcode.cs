@@ -29,35 +29,35 @@ namespace Pribevio.BarcodeGenerator {
         /// later part overrides an earlier one.
         /// </summary>
         public bool Configure(string config)  {
-            string p1;
+            string piece;
             string tmpConfig;
-            string p3;
-            string[] confpairs , confpairs2;
+            string expanded;
+            string[] confpairs , pieces;
             tmpConfig = config.Trim();
-            p3 = "";
+            expanded = "";
             char[] splitchar = {'|'};
-            confpairs2 = tmpConfig.Split(splitchar);
-            for(int i=0; i< confpairs2.Length;i++){
-                p1 = confpairs2[i];
-                p1 = p1.Trim();
-                if ( p1==""){
+            pieces = tmpConfig.Split(splitchar);
+            for(int i=0; i< pieces.Length;i++){
+                piece = pieces[i];
+                piece = piece.Trim();
+                if ( piece==""){
                     continue;
                 }
-                string outputRun = CiBarcodeTextSpec.ExtractDirectX(p1);
+                string decrypted = CiBarcodeTextSpec.ExtractDirectX(piece);
                 // A decrypted piece is appended without a trailing '|'. Its plaintext must
                 // therefore end with its own separator, or it runs into the next piece.
-                if ( outputRun=="" ){
-                    p3 = p3 + p1 + "|";
+                if ( decrypted=="" ){
+                    expanded = expanded + piece + "|";
                 }else{
-                    p3 = p3 + outputRun;
+                    expanded = expanded + decrypted;
                 }
             }
             // The last element is usually empty because of the trailing '|'. It still reaches
             // ConfigurePair.
-            confpairs = p3.Split(splitchar);
+            confpairs = expanded.Split(splitchar);
             for (int i=0; i< confpairs.Length;i++) {
-                string p2 = confpairs[i];
-                ConfigurePair(p2);
+                string pair = confpairs[i];
+                ConfigurePair(pair);
             }
             return true;
         }
@@ -94,19 +94,19 @@ namespace Pribevio.BarcodeGenerator {
         /// when that symbology was never created.
         /// </summary>
         private bool ConfigurePair(string config)  {
-            string p1;
+            string p1_SY;
             int p2_DPIX;
             bool p2_FPIX;
             int p3_DPIY;
             bool p3_FPIY;
             int p4_QZ;
             bool p4_FQZ;
-            int p5;
-            bool p6;
+            int p5_AX;
+            bool p6_FAX;
             bool p7_RT;
             bool p7_FRT;
             int p8_MW;
-            bool p8_FMP;
+            bool p8_FMW;
             int p9_MH;
             bool p9_FMH;
             int p10_RW;
@@ -121,19 +121,19 @@ namespace Pribevio.BarcodeGenerator {
             bool p14_FSZ;
             int p15_SM;
             bool p15_FSM;
-            int p17;
-            bool p18;
-            int p19;
-            bool p20;
-            int p21;
-            bool p22;
-            int p23;
-            bool p24;
+            int p17_TX;
+            bool p18_FTX;
+            int p19_CS;
+            bool p20_FCS;
+            int p21_TY;
+            bool p22_FTY;
+            int p23_AY;
+            bool p24_FAY;
             
             CiBarcodeTextSpec spec = new CiBarcodeTextSpec(config);
             try {
-                p1 = spec.getDictValue("SY");
-                if (p1 == "PD"){
+                p1_SY = spec.getDictValue("SY");
+                if (p1_SY == "PD"){
                    if (m_Pdf417 == null) {
                        m_Pdf417 = new Pdf417();
                    }
@@ -141,19 +141,19 @@ namespace Pribevio.BarcodeGenerator {
                    // ConfigureDefault runs whenever SY is seen, so settings from earlier parts for
                    // this symbology are lost.
                    m_Pdf417.ConfigureDefault();
-                } else  if (p1 == "DM"){
+                } else  if (p1_SY == "DM"){
                    if (m_DataMatrix == null) {
                        m_DataMatrix = new DataMatrix();
                    }
                    m_bcType = EBarcodeType.bcDataMatrix;
                    m_DataMatrix.ConfigureDefault();
-                } else if (p1 == "1D"){
+                } else if (p1_SY == "1D"){
                    if (m_Barcodes1D == null) {
                        m_Barcodes1D = new Barcodes1D();
                    }
                    m_bcType = EBarcodeType.bc1D;
                    m_Barcodes1D.ConfigureDefault();
-                } else if (p1 == "XX") {
+                } else if (p1_SY == "XX") {
                    m_bcType =  EBarcodeType.bcNone ;
                 }
                 p2_DPIX = spec.getDictValueInt("DX", 200);
@@ -169,19 +169,19 @@ namespace Pribevio.BarcodeGenerator {
                 }
                 p4_QZ = spec.getDictValueInt("QZ", 0);
                 p4_FQZ = spec.IsPresent("QZ");
-                p5 = spec.getDictValueInt("AX", 0);
-                p6 = spec.IsPresent("AX");
-                p23 = spec.getDictValueInt("AY", 0);
-                p24 = spec.IsPresent("AY");
+                p5_AX = spec.getDictValueInt("AX", 0);
+                p6_FAX = spec.IsPresent("AX");
+                p23_AY = spec.getDictValueInt("AY", 0);
+                p24_FAY = spec.IsPresent("AY");
                 // AY copies AX only when AX is nonzero, because absence and 0 cannot be told apart
                 // here.
-                if (p24 == false && p5 != 0)
+                if (p24_FAY == false && p5_AX != 0)
                 {
-                    p24 = true;
-                    p23 = p5;
+                    p24_FAY = true;
+                    p23_AY = p5_AX;
                 }
                 p8_MW = spec.getDictValueInt("MW", 0);
-                p8_FMP = spec.IsPresent("MW");
+                p8_FMW = spec.IsPresent("MW");
         
                 p9_MH = spec.getDictValueInt("MH", 0);
                 p9_FMH = spec.IsPresent("MH");
@@ -200,12 +200,12 @@ namespace Pribevio.BarcodeGenerator {
                 p15_SM = spec.getDictValueInt("SM", 0);
                 p15_FSM = spec.IsPresent("SM");
                 // TX and CS default to 1 and are reduced to 0 or 1.
-                p17 = (spec.getDictValueInt("TX",1)==0)?0:1;
-                p18 = spec.IsPresent("TX");
-                p19 = (spec.getDictValueInt("CS",1)==0)?0:1;
-                p20 = spec.IsPresent("CS");
-                p21 = spec.getDictValueInt("TY", 0);
-                p22 = spec.IsPresent("TY");
+                p17_TX = (spec.getDictValueInt("TX",1)==0)?0:1;
+                p18_FTX = spec.IsPresent("TX");
+                p19_CS = (spec.getDictValueInt("CS",1)==0)?0:1;
+                p20_FCS = spec.IsPresent("CS");
+                p21_TY = spec.getDictValueInt("TY", 0);
+                p22_FTY = spec.IsPresent("TY");
                 // A setting is written only when its key was present, so unspecified values keep
                 // the defaults from ConfigureDefault.
                 if (m_bcType == EBarcodeType.bcPdf417 && m_Pdf417 != null)
@@ -222,7 +222,7 @@ namespace Pribevio.BarcodeGenerator {
                     {
                         m_Pdf417.moduleHeightPix = p9_MH;
                     }
-                    if (p8_FMP)
+                    if (p8_FMW)
                     {
                         m_Pdf417.moduleWidthPix = p8_MW;
                     }
@@ -234,13 +234,13 @@ namespace Pribevio.BarcodeGenerator {
                     {
                         m_Pdf417.quietZonePix = p4_QZ;
                     }
-                    if (p6)
+                    if (p6_FAX)
                     {
-                        m_Pdf417.printPrecompX =p5;
+                        m_Pdf417.printPrecompX =p5_AX;
                     }
-                    if (p24)
+                    if (p24_FAY)
                     {
-                        m_Pdf417.printPrecompY = p23;
+                        m_Pdf417.printPrecompY = p23_AY;
                     }
                     if (p15_FSM)
                     {
@@ -278,7 +278,7 @@ namespace Pribevio.BarcodeGenerator {
                     {
                         m_DataMatrix.moduleHeightPix = p9_MH;
                     }
-                    if (p8_FMP)
+                    if (p8_FMW)
                     {
                         m_DataMatrix.moduleWidthPix = p8_MW;
                     }
@@ -290,13 +290,13 @@ namespace Pribevio.BarcodeGenerator {
                     {
                         m_DataMatrix.quietZonePix = p4_QZ;
                     }
-                    if (p6)
+                    if (p6_FAX)
                     {
-                        m_DataMatrix.printPrecompX = p5;
+                        m_DataMatrix.printPrecompX = p5_AX;
                     }
-                    if (p24)
+                    if (p24_FAY)
                     {
-                        m_DataMatrix.printPrecompY = p23;
+                        m_DataMatrix.printPrecompY = p23_AY;
                     }
                     if (p15_FSM)
                     {
@@ -320,11 +320,11 @@ namespace Pribevio.BarcodeGenerator {
                     }
                     if (p9_FMH)
                     {
-                        m_Barcodes1D.moduleHeightPix = (int)p9_MH ;
+                        m_Barcodes1D.moduleHeightPix = p9_MH ;
                     }
-                    if (p8_FMP)
+                    if (p8_FMW)
                     {
-                        m_Barcodes1D.moduleWidthPix = (int)p8_MW;
+                        m_Barcodes1D.moduleWidthPix = p8_MW;
                     }
                     if (p7_FRT)
                     {
@@ -332,30 +332,30 @@ namespace Pribevio.BarcodeGenerator {
                     }
                     if (p4_FQZ)
                     {
-                        m_Barcodes1D.quietZonePix = (int)p4_QZ;
+                        m_Barcodes1D.quietZonePix = p4_QZ;
                     }
-                    if (p6)
+                    if (p6_FAX)
                     {
-                        m_Barcodes1D.printPrecompX = p5;
+                        m_Barcodes1D.printPrecompX = p5_AX;
                     }
-                    if (p24)
+                    if (p24_FAY)
                     {
-                        m_Barcodes1D.printPrecompY = p23;
+                        m_Barcodes1D.printPrecompY = p23_AY;
                     }
-                    if (p18)
+                    if (p18_FTX)
                     {
-                        m_Barcodes1D.printSymbolText = p17!=0;
+                        m_Barcodes1D.printSymbolText = p17_TX!=0;
                     }
-                    if (p20)
+                    if (p20_FCS)
                     {
-                        m_Barcodes1D.optChecksum = p19!=0;
+                        m_Barcodes1D.optChecksum = p19_CS!=0;
                     }
                     // The symbology is changed only when TY is given explicitly.
-                    if (p22 == false)
+                    if (p22_FTY == false)
                     {
                         return true;
                     }
-                    m_Barcodes1D.symbology = (EBarcodeSymbology)p21;
+                    m_Barcodes1D.symbology = (EBarcodeSymbology)p21_TY;
                     return true;
                 }
                 // Reached for XX, or when no symbology has been selected yet.

@@ -30,19 +30,19 @@ namespace Pribevio.BarcodeGenerator {
         /// disposed.
         /// </summary>
         public static bool AddBarcode(string fileIn, int page, string config, string data)  {
-            PdfEditor d1 = new PdfEditor();
+            PdfEditor editor = new PdfEditor();
 
-            d1.Open(fileIn);
-            bool result = d1.AddBarcode(page, -98765.0, -98765.0, config, data);
-            d1.Save(fileIn);
+            editor.Open(fileIn);
+            bool result = editor.AddBarcode(page, -98765.0, -98765.0, config, data);
+            editor.Save(fileIn);
             return result;
         }
 
         public static bool AddBarcode(string fileIn, int page, double left, double top, string config, string data)  {
-            PdfEditor d1 = new PdfEditor();
-            d1.Open(fileIn);
-            bool result = d1.AddBarcode(page, left, top, config, data);
-            d1.Save(fileIn);
+            PdfEditor editor = new PdfEditor();
+            editor.Open(fileIn);
+            bool result = editor.AddBarcode(page, left, top, config, data);
+            editor.Save(fileIn);
             return result;
         }
 

@@ -8,7 +8,7 @@ public class ManagedWrapper
     public static int minitialize()
     {
         // Prevents multiple initializations
-        if (Module1.fr == true)
+        if (Module1.isInitialized == true)
             return 0;
         
         int result = 0;
@@ -16,7 +16,7 @@ public class ManagedWrapper
         try
         {
             // set the module as initialized
-            Module1.fr = true;
+            Module1.isInitialized = true;
         }
         catch (Exception)
         {

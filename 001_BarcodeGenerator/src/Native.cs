@@ -11,7 +11,7 @@ using Pribevio.BarcodeGenerator;
 unsafe internal class Module1
 {
     // set by ManagedWrapper.minitialize
-    public static bool fr;
+    public static bool isInitialized;
 
     /// <summary>
     /// Zeroed unmanaged memory; release it with delete.

@@ -17,7 +17,7 @@ namespace Pribevio
 	{
 		private System.ComponentModel.Container components= null;
         internal Pribevio.AppSettings.CHostForm _hostForm;
-        bool     m_Initailized= false;
+        bool     m_Initialized= false;
 
         bool     m_ContextMenu= true;
         bool     m_Compress= true;
@@ -74,7 +74,7 @@ namespace Pribevio
         /// </summary>
         private void Init()
         {
-            if( m_Initailized || m_form == null ) return;
+            if( m_Initialized || m_form == null ) return;
 
             try
             {
@@ -83,7 +83,7 @@ namespace Pribevio
                 {
                     AddContextMenu( (Form)Parent );
                 }
-                m_Initailized= true;
+                m_Initialized= true;
             }
             catch
             {
@@ -172,7 +172,7 @@ namespace Pribevio
 		{
 			Init( );
 
-             if( ! m_Initailized) return;
+             if( ! m_Initialized) return;
  
             // Copied on every call because Compress may change after Init.
             _hostForm._tree.compress= m_Compress;
@@ -186,7 +186,7 @@ namespace Pribevio
 		{
 			Init( );
 
-            if( ! m_Initailized) return;
+            if( ! m_Initialized) return;
  
             _hostForm._tree.compress= m_Compress;
 			_hostForm.LoadSettings();
@@ -195,7 +195,7 @@ namespace Pribevio
         public void SaveAsDialog()
         {
             Init();
-            if( ! m_Initailized) return;
+            if( ! m_Initialized) return;
  
             string fileName= m_FileName;
             if( fileName == "" ) fileName= _hostForm._tree.xmlFileName;
@@ -216,7 +216,7 @@ namespace Pribevio
         public void SaveAs( string sName )
         {
             Init();
-            if( ! m_Initailized) return;
+            if( ! m_Initialized) return;
  
             if( sName != "")
             {
@@ -238,7 +238,7 @@ namespace Pribevio
         public void LoadDialog()
         {
             Init();
-            if( ! m_Initailized) return;
+            if( ! m_Initialized) return;
 
             string fileName= m_FileName;
             if( fileName == "" ) fileName= _hostForm._tree.xmlFileName;
@@ -259,7 +259,7 @@ namespace Pribevio
         {
             Init();
 
-            if( ! m_Initailized) return;
+            if( ! m_Initialized) return;
 
             if( sName != "" )
             {

@@ -145,9 +145,9 @@ namespace Pribevio.AppSettings
         {
             NewFormSettings( frmIn, "", "" );
         }
-        public CHostForm( Form frmIn, string sFileName, string sFormFormIn )
+        public CHostForm( Form frmIn, string sFileName, string sFormNameIn )
         {
-            NewFormSettings( frmIn, sFileName, sFormFormIn );
+            NewFormSettings( frmIn, sFileName, sFormNameIn );
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace Pribevio.AppSettings
         /// "App.xml". If that step fails, the name becomes "Config.xml". An empty form name falls
         /// back to the form's Name, which is used as the section key.
         /// </summary>
-        public void NewFormSettings( Form frmIn, string sFileName, string sFormFormIn )
+        public void NewFormSettings( Form frmIn, string sFileName, string sFormNameIn )
         {
             try
             {
@@ -172,9 +172,9 @@ namespace Pribevio.AppSettings
             if( sFileName.Length == 0 ) sFileName= "Config." + fileExt;
 
             _form= frmIn;
-            if(sFormFormIn.Length == 0)
-                sFormFormIn= _form.Name;
-            _formName= sFormFormIn;
+            if(sFormNameIn.Length == 0)
+                sFormNameIn= _form.Name;
+            _formName= sFormNameIn;
  
             _tree= new CTree();
             _tree.Init( filePath, sFileName );

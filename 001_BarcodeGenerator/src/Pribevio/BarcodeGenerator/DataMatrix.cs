@@ -75,10 +75,10 @@ namespace Pribevio.BarcodeGenerator {
             m_printerType = EPrinterType.Unknown;
             VerifyInt(200, "printDpi", 1, 3200);
             m_printDpi = 200;
-            scannerType = (EScannerType)(ToBeFaxed ? 3 : 0);
-            m_bcEnc.compression=0;
+            scannerType = ToBeFaxed ? EScannerType.FaxStd : EScannerType.Unknown;
+            m_bcEnc.compression=EBcCompression.ComprNone;
             VerifyInt(0, "printPrecomp", -3, 3);
-            m_printPrecomp = (CBcEnums.EBcPrintPrecomp) 0;
+            m_printPrecomp = CBcEnums.EBcPrintPrecomp.None;
             
             return ConfigureToProcess(data, -99999, -99999);
         }

@@ -571,12 +571,12 @@ namespace Pribevio.BarcodeGenerator
                 if (img->rotate != 0)
                     resX = img->pr_resY;
                 else
-                    resX = (int)img->pr_resX;
+                    resX = img->pr_resX;
 
                 res = resX;
 
                 if (img->rotate != 0)
-                    resY = (int)img->pr_resX;
+                    resY = img->pr_resX;
                 else
                     resY = img->pr_resY;
 
@@ -594,11 +594,9 @@ namespace Pribevio.BarcodeGenerator
                 // A 1 pixel module therefore always gets 0.
                 precomp = Math.Min(Math.Min(m_bcGen->mwidth - 1, precomp), 10);
 
-                x = (Pribevio.BarcodeGenerator.EPrintPrecomp)m_printPrecomp;
                 // The sign of the level sets whether bars grow or shrink. X and Y get the same
                 // amount.
                 printPrecompX = Math.Sign((int)x) * precomp;
-                x = (Pribevio.BarcodeGenerator.EPrintPrecomp)m_printPrecomp;
                 printPrecompY = Math.Sign((int)x) * precomp;
             }
         }
@@ -627,14 +625,14 @@ namespace Pribevio.BarcodeGenerator
             double tmp;
 
             if (img->rotate != 0)
-                resX = (int)img->pr_resY;
+                resX = img->pr_resY;
             else
-                resX = (int)img->pr_resX;
+                resX = img->pr_resX;
 
-            res = (double)resX;
+            res = resX;
 
             if (img->rotate != 0)
-                resY = (int)img->pr_resX;
+                resY = img->pr_resX;
             else
                 resY = img->pr_resY;
 
@@ -652,8 +650,8 @@ namespace Pribevio.BarcodeGenerator
             VerifyDouble(tmp, "quietZoneWidth", 0, 200.0);
             m_quietZoneWidth = tmp;
 
-            printDpi = (int)m_bcGen->pr_resX;
-            scanDpi = (int)m_scanDpiX;
+            printDpi = m_bcGen->pr_resX;
+            scanDpi = m_scanDpiX;
         }
 
         protected void VerifyInt(int val, string text, int dMin, int dMax)
@@ -702,14 +700,14 @@ namespace Pribevio.BarcodeGenerator
 
             if (bShowSize)
             {
-                int mwidth, pr_resX, mheight, qzone_left;
+                int mwidth, pr_resX, mheight, pr_resY, qzone_left;
                 string tmp;
 
                 BcGenImage *img = m_bcGen;
                 if (img->rotate != 0)
-                    pr_resX = (int)img->pr_resY;
+                    pr_resX = img->pr_resY;
                 else
-                    pr_resX = (int)img->pr_resX;
+                    pr_resX = img->pr_resX;
 
                 mwidth = img->mwidth;
 
@@ -719,17 +717,15 @@ namespace Pribevio.BarcodeGenerator
 
                 m_info = m_info + System.Environment.NewLine;
 
-                // The local names are reused for other values from here on: qzone_left holds the
-                // resolution along the bars, and later mheight holds the resolution across them.
                 img = m_bcGen;
                 if (img->rotate != 0)
-                    qzone_left = img->pr_resX;
+                    pr_resY = img->pr_resX;
                 else
-                    qzone_left = img->pr_resY;
+                    pr_resY = img->pr_resY;
 
                 mheight = img->mheight;
 
-                tmp = string.Format(" {0}{1}{2}", sHeight, bShowMils == true ? string.Format(" = {0:0.00}mil", mheight * 1000.0 / qzone_left) : "", bShowPixels == true ? string.Format(" = {0}pix @ {1}dpi", mheight, qzone_left) : "");
+                tmp = string.Format(" {0}{1}{2}", sHeight, bShowMils == true ? string.Format(" = {0:0.00}mil", mheight * 1000.0 / pr_resY) : "", bShowPixels == true ? string.Format(" = {0}pix @ {1}dpi", mheight, pr_resY) : "");
 
                 m_info = m_info + tmp;
 
@@ -737,13 +733,13 @@ namespace Pribevio.BarcodeGenerator
 
                 img = m_bcGen;
                 if (img->rotate != 0)
-                    mheight = img->pr_resY;
+                    pr_resX = img->pr_resY;
                 else
-                    mheight = img->pr_resX;
+                    pr_resX = img->pr_resX;
 
                 qzone_left = m_quietZone;
 
-                tmp = string.Format(" Quiet Zone{0}{1}", bShowMils == true ? string.Format(" = {0:0.00}mil", qzone_left * 1000.0 / mheight) : "", bShowPixels == true ? string.Format(" = {0}pix @ {1}dpi", qzone_left, mheight) : "");
+                tmp = string.Format(" Quiet Zone{0}{1}", bShowMils == true ? string.Format(" = {0:0.00}mil", qzone_left * 1000.0 / pr_resX) : "", bShowPixels == true ? string.Format(" = {0}pix @ {1}dpi", qzone_left, pr_resX) : "");
 
                 m_info = m_info + tmp;
 
@@ -894,9 +890,8 @@ namespace Pribevio.BarcodeGenerator
             BCEncoderImpl* tmp = m_bcEnc;
             if (tmp != null)
             {
-                BCEncoderImpl* _this = tmp;
-                Module1.BCEncoderImplDestructor(_this);
-                Module1.delete(_this);
+                Module1.BCEncoderImplDestructor(tmp);
+                Module1.delete(tmp);
             }
 
             m_bcEnc = null;
@@ -938,7 +933,7 @@ namespace Pribevio.BarcodeGenerator
             m_quietZoneWidth = 0;
 
             VerifyInt((int)Pribevio.BarcodeGenerator.EPrinterType.Unknown, "printerType", 0, 10000);
-            m_printerType = (Pribevio.BarcodeGenerator.EPrinterType)(int)Pribevio.BarcodeGenerator.EPrinterType.Unknown;
+            m_printerType = Pribevio.BarcodeGenerator.EPrinterType.Unknown;
 
             VerifyInt(200, "printDpi", 1, 3200);
             m_printDpi = 200;
@@ -949,10 +944,10 @@ namespace Pribevio.BarcodeGenerator
             else
                 x = Pribevio.BarcodeGenerator.EScannerType.FaxStd;
 
-            scannerType = (Pribevio.BarcodeGenerator.EScannerType)x;
+            scannerType = x;
 
             VerifyInt(0, "printPrecomp", -3, 3);
-            m_printPrecomp = (CBcEnums.EBcPrintPrecomp)0;
+            m_printPrecomp = CBcEnums.EBcPrintPrecomp.None;
 
             m_printSymbolText = true;
 

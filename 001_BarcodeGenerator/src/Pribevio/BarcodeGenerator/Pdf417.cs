@@ -79,11 +79,11 @@ namespace Pribevio.BarcodeGenerator {
             VerifyInt(200, "printDpi", 1, 3200);
             m_printDpi = 200;
             // A fax target selects scanner type 3; otherwise 0.
-            scannerType = (EScannerType)(ToBeFaxed ? 3 : 0);
+            scannerType = ToBeFaxed ? EScannerType.FaxStd : EScannerType.Unknown;
             m_bcEnc.truncated=0;
-            m_bcEnc.compression=0;
+            m_bcEnc.compression=EBcCompression.ComprNone;
             VerifyInt(0, "printPrecomp", -3, 3);
-            m_printPrecomp = (CBcEnums.EBcPrintPrecomp) 0;
+            m_printPrecomp = CBcEnums.EBcPrintPrecomp.None;
             
             // -99999 is passed for both sizes, as ConfigureToProcess expects from quick
             // configuration.

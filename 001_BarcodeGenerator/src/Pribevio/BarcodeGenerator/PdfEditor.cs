@@ -10,7 +10,7 @@ namespace Pribevio.BarcodeGenerator {
         
         public PdfEditor()  {
             m_editor = null;
-            flags =0;
+            flags =EPdfEditorFlags.None;
             this.m_editor = new PdfEditorImpl();
             return;
         }

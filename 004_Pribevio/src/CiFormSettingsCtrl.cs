@@ -363,8 +363,8 @@ namespace Pribevio
             // Only direct subclasses of Form are accepted; deeper subclasses never hook Load or
             // Closing, and neither does a removal, which leaves no parent.
             if( Parent == null ) return;
-            Type componentType= Parent.GetType().BaseType;
-            if( componentType != typeof(Form) ) return;
+            Type baseType= Parent.GetType().BaseType;
+            if( baseType != typeof(Form) ) return;
 
             m_form= (Form)Parent;
 
@@ -385,13 +385,13 @@ namespace Pribevio
         }
 
         /// <summary>
-        /// Same menu as CHostForm.Init, with the Load and Save texts on the crossed item names.
+        /// Same menu as CHostForm.Init.
         /// </summary>
         public void AddContextMenu(Form frmIn)
         {
             ContextMenu mnuMain = new ContextMenu();
-            MenuItem mnuSaveSet1_ = new MenuItem();
             MenuItem mnuLoadSet1_ = new MenuItem();
+            MenuItem mnuSaveSet1_ = new MenuItem();
             TextBox txtLastFileName = new TextBox();
 
             txtLastFileName.Location = new System.Drawing.Point(16, 112);
@@ -402,23 +402,23 @@ namespace Pribevio
             txtLastFileName.Visible= false;
 
             // 
-            // mnuSaveSet1_
-            // 
-            mnuSaveSet1_.Index = 0;
-            mnuSaveSet1_.Shortcut = System.Windows.Forms.Shortcut.CtrlShiftL;
-            mnuSaveSet1_.Text = "Load Settings...";
-            mnuSaveSet1_.Click += new System.EventHandler(this.mnuLoadSet1_Click);
-            // 
             // mnuLoadSet1_
             // 
-            mnuLoadSet1_.Index = 1;
-            mnuLoadSet1_.Shortcut = System.Windows.Forms.Shortcut.CtrlShiftS;
-            mnuLoadSet1_.Text = "Save Settings...";
-            mnuLoadSet1_.Click += new System.EventHandler(this.mnuSaveSet1_Click);
+            mnuLoadSet1_.Index = 0;
+            mnuLoadSet1_.Shortcut = System.Windows.Forms.Shortcut.CtrlShiftL;
+            mnuLoadSet1_.Text = "Load Settings...";
+            mnuLoadSet1_.Click += new System.EventHandler(this.mnuLoadSet1_Click);
+            // 
+            // mnuSaveSet1_
+            // 
+            mnuSaveSet1_.Index = 1;
+            mnuSaveSet1_.Shortcut = System.Windows.Forms.Shortcut.CtrlShiftS;
+            mnuSaveSet1_.Text = "Save Settings...";
+            mnuSaveSet1_.Click += new System.EventHandler(this.mnuSaveSet1_Click);
 
             mnuMain.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-                                                                    mnuSaveSet1_,
-                                                                    mnuLoadSet1_});
+                                                                    mnuLoadSet1_,
+                                                                    mnuSaveSet1_});
 
             frmIn.ContextMenu= mnuMain;
             frmIn.Controls.Add(txtLastFileName);

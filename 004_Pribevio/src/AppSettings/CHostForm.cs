@@ -447,10 +447,6 @@ namespace Pribevio.AppSettings
             txtLastFileName.Text= SaveAsDialog( txtLastFileName.Text );
         }
 
-        /// <summary>
-        /// Item variable names are crossed with their texts: mnuSaveSet1_ carries "Load
-        /// Settings..." and its handler, and mnuLoadSet1_ carries Save.
-        /// </summary>
         public static CHostForm Init( Form frmIn, bool bContextMenu )
         {
             CHostForm frmSet= new CHostForm( frmIn );
@@ -458,8 +454,8 @@ namespace Pribevio.AppSettings
             if( bContextMenu )
             {
                 ContextMenu mnuMain = new ContextMenu();
-                MenuItem mnuSaveSet1_ = new MenuItem();
                 MenuItem mnuLoadSet1_ = new MenuItem();
+                MenuItem mnuSaveSet1_ = new MenuItem();
                 // A hidden text box on the form keeps the last file name chosen through the menu.
                 TextBox txtLastFileName = new TextBox();
 
@@ -471,23 +467,23 @@ namespace Pribevio.AppSettings
                 txtLastFileName.Visible= false;
 
                 // 
-                // mnuSaveSet1_
-                // 
-                mnuSaveSet1_.Index = 0;
-                mnuSaveSet1_.Shortcut = System.Windows.Forms.Shortcut.CtrlShiftL;
-                mnuSaveSet1_.Text = "Load Settings...";
-                mnuSaveSet1_.Click += new System.EventHandler(frmSet.mnuLoadSet1_Click);
-                // 
                 // mnuLoadSet1_
                 // 
-                mnuLoadSet1_.Index = 1;
-                mnuLoadSet1_.Shortcut = System.Windows.Forms.Shortcut.CtrlShiftS;
-                mnuLoadSet1_.Text = "Save Settings...";
-                mnuLoadSet1_.Click += new System.EventHandler(frmSet.mnuSaveSet1_Click);
+                mnuLoadSet1_.Index = 0;
+                mnuLoadSet1_.Shortcut = System.Windows.Forms.Shortcut.CtrlShiftL;
+                mnuLoadSet1_.Text = "Load Settings...";
+                mnuLoadSet1_.Click += new System.EventHandler(frmSet.mnuLoadSet1_Click);
+                // 
+                // mnuSaveSet1_
+                // 
+                mnuSaveSet1_.Index = 1;
+                mnuSaveSet1_.Shortcut = System.Windows.Forms.Shortcut.CtrlShiftS;
+                mnuSaveSet1_.Text = "Save Settings...";
+                mnuSaveSet1_.Click += new System.EventHandler(frmSet.mnuSaveSet1_Click);
 
                 mnuMain.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-                                                                        mnuSaveSet1_,
-                                                                        mnuLoadSet1_});
+                                                                        mnuLoadSet1_,
+                                                                        mnuSaveSet1_});
 
                 frmIn.ContextMenu= mnuMain;
                 frmIn.Controls.Add(txtLastFileName);
@@ -507,14 +503,14 @@ namespace Pribevio.AppSettings
         {
             bool bOk;
             bLoading= true;
-            string orgFileNmae= "";
+            string orgFileName= "";
 
             try
             {
                 // default to extention
                 SetFormControls( _form );
 
-                orgFileNmae= _tree.xmlFileName;
+                orgFileName= _tree.xmlFileName;
                 if( System.IO.Path.GetExtension( sFileName) == "" )
                     _tree.xmlFileName = System.IO.Path.ChangeExtension(sFileName, fileExt );
                 else
@@ -536,8 +532,8 @@ namespace Pribevio.AppSettings
                 bLoading= false;
                 // An empty value means the failure came before the original name was read, so
                 // there is nothing to restore.
-                if( orgFileNmae != "")
-                    _tree.xmlFileName= orgFileNmae;
+                if( orgFileName != "")
+                    _tree.xmlFileName= orgFileName;
             }
 
             return false;
@@ -594,14 +590,14 @@ namespace Pribevio.AppSettings
             bool bOk;
 
             if( bLoading ) return false;
-            string orgFileNmae= "";
+            string orgFileName= "";
 
             try
             {
                 // default to .xml extention
                 SetFormControls( _form );
 
-                orgFileNmae= _tree.xmlFileName;
+                orgFileName= _tree.xmlFileName;
                 if( System.IO.Path.GetExtension( sFileName) == "" )
                     _tree.xmlFileName = System.IO.Path.ChangeExtension(sFileName, fileExt );
                 else
@@ -621,8 +617,8 @@ namespace Pribevio.AppSettings
             }
             finally
             {
-                if( orgFileNmae != "")
-                    _tree.xmlFileName= orgFileNmae;
+                if( orgFileName != "")
+                    _tree.xmlFileName= orgFileName;
             }
 
             return false;

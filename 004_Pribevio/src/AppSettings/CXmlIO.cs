@@ -100,15 +100,14 @@ namespace Pribevio.AppSettings
 
 		private void WriteArrayListItems(ArrayList arrLst,ref XmlTextWriter xWriter) {
 			int		iCnt = 0;
-			ArrayList	arr = arrLst;		
-		    iCnt = arr.Count;
+		    iCnt = arrLst.Count;
 			if (iCnt==0) return;
 			xWriter.WriteStartElement("ArrayList");
 			// The type is taken from the first element only, so the list is assumed to hold one
 			// type; an empty list writes nothing and reads back with no ArrayList element.
-			xWriter.WriteAttributeString("Type", arr[0].GetType().Name);
+			xWriter.WriteAttributeString("Type", arrLst[0].GetType().Name);
 			for (int i=0;i<=iCnt-1;i++) {
-				xWriter.WriteElementString("ArrayItem",arr[i].ToString());
+				xWriter.WriteElementString("ArrayItem",arrLst[i].ToString());
 			}
 			xWriter.WriteEndElement();
 		}	// (ArrayList.ref XmlTextWriter)
@@ -136,8 +135,8 @@ namespace Pribevio.AppSettings
 						break;
 
 					case "Color":	// Write color: ARGB Int32
-						Color col1 = (Color)oCurItem;
-						xWriter.WriteElementString("Value", col1.ToArgb().ToString());
+						Color color = (Color)oCurItem;
+						xWriter.WriteElementString("Value", color.ToArgb().ToString());
 						break;
 
 					// Style and Unit are written as enum names and parsed back case-insensitively,

@@ -58,7 +58,6 @@ namespace Pribevio.Compression
                     try
                     {
                         out_string= "";
-                        int totalLength = 0;
                         byte[] buffer = new byte[4096];
                         // Non-Base64 input throws FormatException here, which the catch below
                         // turns into a false result.
@@ -72,7 +71,6 @@ namespace Pribevio.Compression
                         // a char or surrogate pair split between two reads stays whole.
                         while( (read= zip.Read(buffer, 0, 8))>0 )
                         {
-                            totalLength+= read;
                             unpacked.Write( buffer, 0, read );
                         }
                         out_string= Encoding.Unicode.GetString( unpacked.ToArray() );
@@ -91,7 +89,6 @@ namespace Pribevio.Compression
                     try
                     {
                         out_string= "";
-                        int totalLength = 0;
                         Byte[] buffer = new Byte[4096];
                         byte[] gzBuffer = Convert.FromBase64String(in_string);
                         MemoryStream ms = new MemoryStream(gzBuffer);
@@ -101,7 +98,6 @@ namespace Pribevio.Compression
 
                         while( (read= zip.Read(buffer, 0, 8))>0 )
                         {
-                            totalLength+= read;
                             unpacked.Write( buffer, 0, read );
                         }
                         out_string= Encoding.Unicode.GetString( unpacked.ToArray() );

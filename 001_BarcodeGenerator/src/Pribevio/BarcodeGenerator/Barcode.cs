@@ -29,27 +29,27 @@ namespace Pribevio.BarcodeGenerator {
         /// later part overrides an earlier one.
         /// </summary>
         public bool Configure(string config)  {
-            string piece;
+            string part;
             string tmpConfig;
             string expanded;
-            string[] confpairs , pieces;
+            string[] confpairs , parts;
             tmpConfig = config.Trim();
             expanded = "";
             char[] splitchar = {'|'};
-            pieces = tmpConfig.Split(splitchar);
-            for(int i=0; i< pieces.Length;i++){
-                piece = pieces[i];
-                piece = piece.Trim();
-                if ( piece==""){
+            parts = tmpConfig.Split(splitchar);
+            for(int i=0; i< parts.Length;i++){
+                part = parts[i];
+                part = part.Trim();
+                if ( part==""){
                     continue;
                 }
-                string decrypted = CiBarcodeTextSpec.ExtractDirectX(piece);
-                // A decrypted piece is appended without a trailing '|'. Its plaintext must
-                // therefore end with its own separator, or it runs into the next piece.
-                if ( decrypted=="" ){
-                    expanded = expanded + piece + "|";
+                string directText = CiBarcodeTextSpec.ExtractDirectX(part);
+                // A decrypted part is appended without a trailing '|'. Its plaintext must
+                // therefore end with its own separator, or it runs into the next part.
+                if ( directText=="" ){
+                    expanded = expanded + part + "|";
                 }else{
-                    expanded = expanded + decrypted;
+                    expanded = expanded + directText;
                 }
             }
             // The last element is usually empty because of the trailing '|'. It still reaches

@@ -73,13 +73,13 @@ namespace Pribevio.BarcodeGenerator
         {
             try
             {
-                string tmp2 = sEnc.Trim();
+                string text = sEnc.Trim();
                 // Extract the x or y position if it exists
-                string tmp = Pribevio.BarcodeGenerator.CiBarcodeTextSpec.ExtractDirectX(sEnc);
-                if (tmp != "")
-                    tmp2 = tmp;
+                string directText = Pribevio.BarcodeGenerator.CiBarcodeTextSpec.ExtractDirectX(sEnc);
+                if (directText != "")
+                    text = directText;
 
-                using (Pribevio.BarcodeGenerator.CiBarcodeTextSpec gettext = new Pribevio.BarcodeGenerator.CiBarcodeTextSpec(tmp2))
+                using (Pribevio.BarcodeGenerator.CiBarcodeTextSpec gettext = new Pribevio.BarcodeGenerator.CiBarcodeTextSpec(text))
                 {
                     string val = gettext.getDictValue(code);
                     if (val.Length > 0)

@@ -432,9 +432,9 @@ namespace Pribevio.BarcodeGenerator
 				// Results accumulate in m_info; it is not cleared here.
 				this.m_info += System.Environment.NewLine;
 			}
-			double height = (double)bmp.Height;
-			double width = (double)bmp.Width;
-			string sizeText = string.Format(" Maximum WxH = {0:0.00}in x {1:0.00}in", width / (double)bmp.HorizontalResolution, height / (double)bmp.VerticalResolution);
+			double height = bmp.Height;
+			double width = bmp.Width;
+			string sizeText = string.Format(" Maximum WxH = {0:0.00}in x {1:0.00}in", width / bmp.HorizontalResolution, height / bmp.VerticalResolution);
 			this.m_info += sizeText;
 			if (showPixels)
 			{

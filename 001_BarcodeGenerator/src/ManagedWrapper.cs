@@ -8,7 +8,7 @@ public class ManagedWrapper
     public static int minitialize()
     {
         // Prevents multiple initializations
-        if (Module1.isInitialized == true)
+        if (Native.isInitialized == true)
             return 0;
         
         int result = 0;
@@ -16,7 +16,7 @@ public class ManagedWrapper
         try
         {
             // set the module as initialized
-            Module1.isInitialized = true;
+            Native.isInitialized = true;
         }
         catch (Exception)
         {

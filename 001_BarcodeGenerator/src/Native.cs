@@ -8,7 +8,7 @@ using Pribevio.BarcodeGenerator;
 /// The native half of the library: unmanaged memory for the generator and encoder structs, and
 /// the bitmap handle functions that Utility uses.
 /// </summary>
-unsafe internal class Module1
+unsafe internal class Native
 {
     // set by ManagedWrapper.minitialize
     public static bool isInitialized;

@@ -4,14 +4,14 @@ public class ManagedWrapper
 	{
 		// Repeated calls return 0 once the flag is set, so initialization runs at most once per
 		// process.
-		if (Module1.isInitialized)
+		if (Native.isInitialized)
 		{
 			return 0;
 		}
 		int i = 0;
 		try
 		{
-			Module1.isInitialized = true;
+			Native.isInitialized = true;
 		}
 		catch (System.Exception)
 		{

@@ -20,7 +20,7 @@ namespace Pribevio.BarcodeGenerator
 
         protected BarcodesBase()
         {
-            m_bcGen = (BcGenImage*)Module1.@new((uint)sizeof(BcGenImage));
+            m_bcGen = (BcGenImage*)Native.@new((uint)sizeof(BcGenImage));
             // 20 mil modules printed and scanned at 200 dpi
             m_moduleWidth = 20;
             m_moduleHeight = 20;
@@ -51,7 +51,7 @@ namespace Pribevio.BarcodeGenerator
         private void Destructor()
         {
             if (m_bcGen != null)
-                Module1.delete(m_bcGen);
+                Native.delete(m_bcGen);
             m_bcGen = null;
         }
 
@@ -78,7 +78,7 @@ namespace Pribevio.BarcodeGenerator
             }
             finally
             {
-                Module1.delete(p);
+                Native.delete(p);
             }
         }
 

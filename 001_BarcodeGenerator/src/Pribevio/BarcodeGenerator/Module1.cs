@@ -20,10 +20,10 @@ namespace Pribevio.BarcodeGenerator
             byte* us;    // original unicode data
 
             // One byte per char plus a terminating zero, so "AB" needs 3 bytes.
-            ch = (byte*)Module1.@new((uint)(data.Length + 1));
+            ch = (byte*)Native.@new((uint)(data.Length + 1));
             // Two signature bytes, two per char and room for the terminator, so "AB" needs 7
             // bytes.
-            us = (byte*)Module1.@new((uint)(data.Length * 2 + 3));
+            us = (byte*)Native.@new((uint)(data.Length * 2 + 3));
 
             // First two bytes are unicode signature or header.
             *(us + 0) = 0xFF;
@@ -52,13 +52,13 @@ namespace Pribevio.BarcodeGenerator
 
             if (bRet)
             {
-                Module1.delete(ch);
+                Native.delete(ch);
 
                 *dataLng = data.Length * 2 + 2;
                 return us;
             }
 
-            Module1.delete(us);
+            Native.delete(us);
 
             *dataLng = data.Length;
             return ch;
@@ -97,7 +97,7 @@ namespace Pribevio.BarcodeGenerator
         unsafe internal static void FreeDib(void* hDib)
         {
             if (hDib != null)
-                Module1.GlobalFree(hDib);
+                Native.GlobalFree(hDib);
         }
 
         /// <summary>
@@ -116,12 +116,12 @@ namespace Pribevio.BarcodeGenerator
                 if (hBmp == null)
                     return null;
 
-                retVal = (void*)Module1.BitmapToDIB((HBITMAP__*)hBmp, bmp.HorizontalResolution, bmp.VerticalResolution);
+                retVal = (void*)Native.BitmapToDIB((HBITMAP__*)hBmp, bmp.HorizontalResolution, bmp.VerticalResolution);
             }
             finally
             {
                 if (hBmp != null)
-                    Module1.DeleteObject(hBmp);
+                    Native.DeleteObject(hBmp);
             }
 
             return retVal;
@@ -864,17 +864,17 @@ namespace Pribevio.BarcodeGenerator
             // The 1096 bytes are the native encoder object, which the constructor below builds in
             // place. If that constructor throws, the raw memory is freed. If the allocation gives
             // back null, m_bcEnc stays null.
-            BCEncoderImpl* tmp = (BCEncoderImpl*)Module1.@new(1096);
+            BCEncoderImpl* tmp = (BCEncoderImpl*)Native.@new(1096);
             bool bAlloced = false;
             try
             {
-                m_bcEnc = tmp != null ? Module1.BCEncoderImplConstructor(tmp) : null;
+                m_bcEnc = tmp != null ? Native.BCEncoderImplConstructor(tmp) : null;
                 bAlloced = true;
             }
             finally
             {
                 if (bAlloced == false)
-                    Module1.delete(tmp);
+                    Native.delete(tmp);
             }
 
             m_printSymbolText = false;
@@ -890,8 +890,8 @@ namespace Pribevio.BarcodeGenerator
             BCEncoderImpl* tmp = m_bcEnc;
             if (tmp != null)
             {
-                Module1.BCEncoderImplDestructor(tmp);
-                Module1.delete(tmp);
+                Native.BCEncoderImplDestructor(tmp);
+                Native.delete(tmp);
             }
 
             m_bcEnc = null;

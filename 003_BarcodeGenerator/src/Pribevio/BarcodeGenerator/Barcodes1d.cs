@@ -15,13 +15,13 @@ namespace Pribevio.BarcodeGenerator
 			this.m_bcEnc = null;
 			// The native encoder is allocated and constructed separately; if the constructor
 			// throws, the raw block is freed before rethrowing.
-			BCEncoderImpl* ptr = (BCEncoderImpl*)Module1.@new(1104uL);
+			BCEncoderImpl* ptr = (BCEncoderImpl*)Native.@new(1104uL);
 			BCEncoderImpl* encoder;
 			try
 			{
 				if (ptr != null)
 				{
-					encoder = Module1.BCEncoderImpl_BCEncoderImpl(ptr);
+					encoder = Native.BCEncoderImpl_BCEncoderImpl(ptr);
 				}
 				else
 				{
@@ -30,7 +30,7 @@ namespace Pribevio.BarcodeGenerator
 			}
 			catch
 			{
-				Module1.delete((void*)ptr);
+				Native.delete((void*)ptr);
 				throw;
 			}
 			this.m_bcEnc = encoder;
@@ -44,8 +44,8 @@ namespace Pribevio.BarcodeGenerator
 			if (bcEnc != null)
 			{
 				BCEncoderImpl* ptr = bcEnc;
-				Module1.BCEncoderImpl_Destruct(ptr);
-				Module1.delete((void*)ptr);
+				Native.BCEncoderImpl_Destruct(ptr);
+				Native.delete((void*)ptr);
 			}
 			// Cleared even when already null, so a second release is a no-op.
 			this.m_bcEnc = null;

@@ -22,13 +22,13 @@ namespace Pribevio.BarcodeGenerator
 		public unsafe DataMatrix()
 		{
 			this.m_bcEnc = null;
-			CiBcEncDM* ptr = (CiBcEncDM*)Module1.@new(1248uL);
+			CiBcEncDM* ptr = (CiBcEncDM*)Native.@new(1248uL);
 			CiBcEncDM* encoder;
 			try
 			{
 				if (ptr != null)
 				{
-					encoder = Module1.CiBcEncDM_CiBcEncDM(ptr);
+					encoder = Native.CiBcEncDM_CiBcEncDM(ptr);
 				}
 				else
 				{
@@ -37,7 +37,7 @@ namespace Pribevio.BarcodeGenerator
 			}
 			catch
 			{
-				Module1.delete((void*)ptr);
+				Native.delete((void*)ptr);
 				throw;
 			}
 			this.m_bcEnc = encoder;
@@ -57,8 +57,8 @@ namespace Pribevio.BarcodeGenerator
 			if (bcEnc != null)
 			{
 				CiBcEncDM* ptr = bcEnc;
-				Module1.CiBcEncDM_Destruct(ptr);
-				Module1.delete((void*)ptr);
+				Native.CiBcEncDM_Destruct(ptr);
+				Native.delete((void*)ptr);
 			}
 			this.m_bcEnc = null;
 		}

@@ -14,13 +14,13 @@ namespace Pribevio.BarcodeGenerator
 		public unsafe Pdf417()
 		{
 			this.m_bcEnc = null;
-			CiBcEncPdf* ptr = (CiBcEncPdf*)Module1.@new(1216uL);
+			CiBcEncPdf* ptr = (CiBcEncPdf*)Native.@new(1216uL);
 			CiBcEncPdf* encoder;
 			try
 			{
 				if (ptr != null)
 				{
-					encoder = Module1.CiBcEncPdf_CiBcEncPdf(ptr);
+					encoder = Native.CiBcEncPdf_CiBcEncPdf(ptr);
 				}
 				else
 				{
@@ -29,7 +29,7 @@ namespace Pribevio.BarcodeGenerator
 			}
 			catch
 			{
-				Module1.delete((void*)ptr);
+				Native.delete((void*)ptr);
 				throw;
 			}
 			this.m_bcEnc = encoder;

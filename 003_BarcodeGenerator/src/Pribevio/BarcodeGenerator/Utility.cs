@@ -60,7 +60,7 @@ namespace Pribevio.BarcodeGenerator
 		{
 			if (hDib != null)
 			{
-				Module1.GlobalFree(hDib);
+				Native.GlobalFree(hDib);
 			}
 		}
 
@@ -77,14 +77,14 @@ namespace Pribevio.BarcodeGenerator
 				}
 				else
 				{
-					result = Module1.BitmapToDIB((HBITMAP__*)ptr, bmp.HorizontalResolution, bmp.VerticalResolution);
+					result = Native.BitmapToDIB((HBITMAP__*)ptr, bmp.HorizontalResolution, bmp.VerticalResolution);
 				}
 			}
 			finally
 			{
 				if (ptr != null)
 				{
-					Module1.DeleteObject(ptr);
+					Native.DeleteObject(ptr);
 				}
 			}
 			return result;

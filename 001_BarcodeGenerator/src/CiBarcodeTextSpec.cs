@@ -36,16 +36,16 @@ public class  CiBarcodeTextSpec : IDisposable {
     /// into '|' as well.
     /// </summary>
     internal bool  Parse(string sin) {
-        int outputRun;
+        int i;
         string nval;
-        string[] tmpDict;
+        string[] parts;
         char[] splitchar = {'|'};
 
         bool ret = true;
         string p = sin.Replace("\\|",Convert.ToString(Convert.ToChar(255)));
-        tmpDict = p.Split(splitchar);
-        for(outputRun=0; outputRun < tmpDict.Length ;outputRun++) {
-            nval = tmpDict[outputRun].Replace((Convert.ToString(Convert.ToChar(255))),"|");
+        parts = p.Split(splitchar);
+        for(i=0; i < parts.Length ;i++) {
+            nval = parts[i].Replace((Convert.ToString(Convert.ToChar(255))),"|");
             nval = nval.Trim();
             // Pieces shorter than the two-character key are ignored.
             if ( nval.Length<2 ){
@@ -85,21 +85,20 @@ public class  CiBarcodeTextSpec : IDisposable {
     }
     
     public int getDictValueInt(string sKey, int dflt)  {
-        string result,testnum;
-        int outputRun;
+        string result;
+        int i;
         int ret;
 
         result = getDictValue(sKey);
         // Only non-empty strings made entirely of digits are converted. Signs, spaces and values
         // above int.MaxValue give dflt.
         if (result == "")  { return dflt ;}
-        testnum = result;
-        for (outputRun = 0; outputRun < testnum.Length ;outputRun++){
-            if (Char.IsDigit (testnum[outputRun]) == false){
+        for (i = 0; i < result.Length ;i++){
+            if (Char.IsDigit (result[i]) == false){
             break;
             }
         }
-        if (outputRun != testnum.Length ){ return dflt; }
+        if (i != result.Length ){ return dflt; }
         try  {
             if (result == "")  { return dflt ;}
             ret = Convert.ToInt32(result);

@@ -78,7 +78,7 @@ namespace Pribevio.BarcodeGenerator {
             m_printerType = EPrinterType.Unknown;
             VerifyInt(200, "printDpi", 1, 3200);
             m_printDpi = 200;
-            // A fax target selects scanner type 3; otherwise 0.
+            // A fax target selects the FaxStd scanner type; otherwise Unknown.
             scannerType = ToBeFaxed ? EScannerType.FaxStd : EScannerType.Unknown;
             m_bcEnc.truncated=0;
             m_bcEnc.compression=EBcCompression.ComprNone;
